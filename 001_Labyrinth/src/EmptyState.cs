@@ -1,0 +1,9 @@
+/// <summary>
+/// Holds no state.
+/// </summary>
+public sealed class EmptyState
+{
+	public EmptyState()
+	{
+	}
+}

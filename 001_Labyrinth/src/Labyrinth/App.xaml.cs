@@ -1,0 +1,9 @@
+namespace Labyrinth
+{
+    /// <summary>
+    /// Логика взаимодействия для App.xaml
+    /// </summary>
+    public partial class App
+    { 
+    }
+}

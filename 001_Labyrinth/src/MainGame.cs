@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+public sealed class MainGame : Game
+{
+    public static MainGame Instance;
+    private GraphicsDeviceManager graphics;
+    private SpriteBatch m_spriteBatch;
+    private IGameScreen screenEvent;
+
+    /// <summary>
+    /// Reads settings before the window is made, so size and full-screen mode apply when the device
+    /// is created.
+    /// </summary>
+    public MainGame()
+    {
+        graphics = new GraphicsDeviceManager(this);
+
+        Content.RootDirectory = "Content";
+        screenEvent = new SplashScreen();
+
+        var parameters = ReadGameParameters();
+
+        Instance = this;
+
+        // With no settings found, the defaults of the graphics manager stay.
+        if (parameters == null || parameters.Count == 0)
+            return;
+
+        // Throws if the file sets some keys but leaves out Fullscreen, Width or Height.
+        graphics.IsFullScreen = (bool) parameters["Fullscreen"];
+        graphics.PreferredBackBufferWidth = (int) parameters["Width"];
+        graphics.PreferredBackBufferHeight = (int) parameters["Height"];
+        // A seed string is turned into an int by its hash; an empty or missing seed uses the tick
+        // count.
+        GameSettings.TimeOfDay = (parameters.ContainsKey("Seed") && parameters["Seed"].ToString() != string.Empty
+            ? parameters["Seed"].GetHashCode()
+            : Environment.TickCount);
+    }
+
+    public IGameScreen GetCurrentScreen()
+    {
+        return screenEvent;
+    }
+
+    public void SetCurrentScreen(IGameScreen value)
+    {
+        screenEvent = value;
+    }
+
+    private Dictionary<string, object> ReadGameParameters()
+    {
+        try
+        {
+            var parameters = new Dictionary<string, object>();
+
+            // A first run writes a template that holds only comments, so the dictionary comes back
+            // empty.
+            if (!File.Exists("Settings.txt"))
+            {
+                var lines = new[]
+                {
+                    "##################################",
+                    "# Fullscreen: true - false",
+                    "# Width: integer",
+                    "# Height: integer",
+                    "# Seed: integer",
+                    "##################################"
+                };
+
+                File.WriteAllLines("Settings.txt", lines);
+            }
+
+            var stream = new StreamReader("Settings.txt");
+
+            while (!stream.EndOfStream)
+            {
+                var line = stream.ReadLine();
+
+                // Lines starting with # are comments; others are split on '='.
+                if (line.StartsWith("#"))
+                    continue;
+
+                var parameter = line.Split('=');
+
+                // Unknown keys are ignored; a repeated key makes Add throw and goes to the catch.
+                switch (parameter[0])
+                {
+                    case "Fullscreen":
+                    {
+                        parameters.Add("Fullscreen", bool.Parse(parameter[1]));
+                    }
+                        break;
+                    case "Width":
+                    {
+                        parameters.Add("Width", int.Parse(parameter[1]));
+                    }
+                        break;
+                    case "Height":
+                    {
+                        parameters.Add("Height", int.Parse(parameter[1]));
+                    }
+                        break;
+                    case "Seed":
+                    {
+                        // Seed alone may lack a value; the tick count is used then.
+                        parameters.Add("Seed", parameter.Length > 1 ? parameter[1] : Environment.TickCount.ToString());
+                    }
+                        break;
+                }
+            }
+
+            return parameters;
+        }
+        catch
+        {
+            MessageBox.Show("Something went wrong !", "Error !", MessageBoxButtons.OK);
+            Exit();
+        }
+
+        return null;
+    }
+
+    protected override void Initialize()
+    {
+        InputState.Initialize(this);
+        base.Initialize();
+    }
+
+    protected override void LoadContent()
+    {
+        m_spriteBatch = new SpriteBatch(GraphicsDevice);
+
+        ContentLoader.Make(Content);
+        Fonts.Make(Content, GraphicsDevice);
+
+        screenEvent.LoadContent(this, GraphicsDevice);
+    }
+
+    protected override void UnloadContent()
+    {
+        // Calls the screen's Initialize on unload.
+        screenEvent.Initialize();
+    }
+
+    protected override void Update(GameTime gameTime)
+    {
+        screenEvent.Update(gameTime);
+        base.Update(gameTime);
+    }
+
+    protected override void Draw(GameTime gameTime)
+    {
+        // Clears to black before the current screen draws.
+        GraphicsDevice.Clear(Color.Black);
+        screenEvent.Draw(gameTime);
+        base.Draw(gameTime);
+    }
+
+    public void ResetState()
+    {
+    }
+}
