@@ -194,7 +194,7 @@ public sealed class AnimatedMonster : PlayerCharacter
                 // updates.
                 if (painframes == 0)
                 {
-                    ContentLoader.Sounds.Play(StringDecoder.DecodeString(388777125), GetAudioEmitter(), player.GetAudioListener());
+                    ContentLoader.SoundEffectLibrary.Play3DSound(StringDecoder.DecodeString(388777125), GetAudioEmitter(), player.GetAudioListener());
                     painframes = 60;
                 }
 
@@ -260,7 +260,7 @@ public sealed class AnimatedMonster : PlayerCharacter
 
         // Check if there's a wall between me and the player
 
-        attacking = m_dungeon.CanSeeThisPosition(GetPosition(), viewVector, player.GetAudioListener().Position, 1000.0f);
+        attacking = m_dungeon.TestCollide(GetPosition(), viewVector, player.GetAudioListener().Position, 1000.0f);
 
         if (attacking && hitFrames == 0)
         {

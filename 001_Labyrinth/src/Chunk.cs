@@ -263,7 +263,7 @@ public sealed class Chunk
         // ever widens and never shrinks on removal.
         if (block.Type == BlockType.Water && minHeight > y) minHeight = y;
 
-        if (block.Type == BlockType.Air) // We're removing the block
+        if (block.Type == BlockType.None) // We're removing the block
         {
             if (minHeight > y) minHeight = y;
         }

@@ -29,7 +29,7 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
         Indices2 = new List<short>();
     }
 
-    public VertexPositionBlockColor GetVertexInfo(Chunk chunk, int x, int mY, int z, int mX, int y)
+    public VertexPositionBlockColor BuildVertex(Chunk chunk, int x, int mY, int z, int mX, int y)
     {
         return new VertexPositionBlockColor();
     }
@@ -38,7 +38,7 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
     /// The order is required: clear the lists, emit faces, then copy and upload. Skipping the clear
     /// would append a fresh mesh to the previous one.
     /// </summary>
-    public void ComputeVerticesBuffer(Chunk chunk)
+    public void BuildMesh(Chunk chunk)
     {
         ComputeVerticesBufferOpaque(chunk);
         ComputeIndicesBufferOpaque(chunk);

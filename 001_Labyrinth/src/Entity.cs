@@ -6,6 +6,27 @@ using Microsoft.Xna.Framework.Graphics;
 /// </summary>
 public abstract class Entity
 {
+	private int id;
+
+	/// <summary>
+	/// The id the world keeps this entity under.
+	/// </summary>
+	public int GetId()
+	{
+		return id;
+	}
+
+	public void SetId(int value)
+	{
+		id = value;
+	}
+
+	public abstract int GetState();
+
+	public abstract Vector3 GetPosition();
+
+	public abstract float GetSpeed();
+
 	public abstract void SetState(int state);
 
 	public abstract void SetPosition(Vector3 newPosition);

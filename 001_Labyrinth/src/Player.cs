@@ -19,7 +19,7 @@ public sealed class Player : PlayerCharacter, IAudioListenerProvider
     /// </summary>
     private float buffer = 1.6f;
 
-    public int GetHealth()
+    public override int GetHealth()
     {
         return killTimerDuration;
     }
@@ -82,12 +82,12 @@ public sealed class Player : PlayerCharacter, IAudioListenerProvider
         return 0f;
     }
 
-    public override int GetGridX()
+    public override int GridX()
     {
         return gridX;
     }
 
-    public override int GetGridZ()
+    public override int GridZ()
     {
         return gridZ;
     }

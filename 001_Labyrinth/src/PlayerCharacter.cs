@@ -65,6 +65,13 @@ public class PlayerCharacter : Entity {
         state = x;
     }
 
+    /// <summary>
+    /// The state number doubles as health, as SetState(int) sets it.
+    /// </summary>
+    public virtual int GetHealth() {
+        return state;
+    }
+
     public override Vector3 GetPosition() {
         return position;
     }
@@ -170,6 +177,13 @@ public class PlayerCharacter : Entity {
 
     public override void SetPitch(float x) {
         radius = x;
+    }
+
+    /// <summary>
+    /// The view pitch, kept in the radius field like GetPitch.
+    /// </summary>
+    public virtual float Distance() {
+        return radius;
     }
     
     public virtual int GridX() {

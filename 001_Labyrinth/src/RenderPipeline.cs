@@ -71,4 +71,17 @@ public sealed class RenderPipeline : IComponentHost
     {
         renders.Clear();
     }
+
+    public void Remove(IDrawable component)
+    {
+        renders.Remove(component);
+    }
+
+    /// <summary>
+    /// Rebuilds the camera's view from its current position and angles, ready for Render.
+    /// </summary>
+    public void Update(GameTime gameTime)
+    {
+        container.Update();
+    }
 }

@@ -30,7 +30,7 @@ public interface IChunkRenderer
     /// <summary>
     /// Fills the chunk's contents from the given noise source.
     /// </summary>
-    void BuildChunk(NoiseGenerator noise, Chunk chunk);
+    void Generate(NoiseGenerator noise, Chunk chunk);
 }
 
 public interface IAudioListenerProvider
@@ -57,4 +57,16 @@ public interface IWorldTransform
 public interface IDrawable
 {
     void Paint(GraphicsDevice device, Camera camera, GameTime gameTime);
+}
+
+/// <summary>
+/// Looks up the game's hidden strings by id. The string table the ids point to is not part of
+/// this source, so each id stands for itself: its digits are the text.
+/// </summary>
+public static class StringDecoder
+{
+    public static string DecodeString(int id)
+    {
+        return id.ToString();
+    }
 }

@@ -210,8 +210,6 @@ public sealed class WorldManager
             // The pause between passes keeps this thread from spinning the CPU.
             Thread.Sleep(20);
         }
-
-        Thread.CurrentThread.Abort();
     }
 
     public void Initialize()
@@ -324,6 +322,8 @@ public sealed class WorldManager
             if (id < 0)
                 id = a.GetId();
 
+            a.SetId(id);
+
             if (actDict.ContainsKey(id))
                 actDict[id] = a;
             else
@@ -355,6 +355,8 @@ public sealed class WorldManager
     {
         if (id < 0)
             id = a.GetId();
+
+        a.SetId(id);
 
         if (actDict.ContainsKey(id))
             actDict[id] = a;
@@ -422,7 +424,7 @@ public sealed class WorldManager
 
         Chunk chunk = GetChunkOrNull(x / GameSettings.ChunkWidth, z / GameSettings.ChunkDepth);
 
-        Block b = chunk.GetBlocks()[BlockBounds.GetVoxelIndexByXYZ(x % GameSettings.ChunkWidth, y % 128, z % GameSettings.ChunkDepth)];
+        Block b = chunk.GetBlocks()[BlockBounds.EncodeBlockIndex(x % GameSettings.ChunkWidth, y % 128, z % GameSettings.ChunkDepth)];
 
         return b;
     }

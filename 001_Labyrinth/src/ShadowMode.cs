@@ -1,0 +1,7 @@
+public sealed partial class GameSettings
+{
+    public enum ShadowMode
+    {
+        Noisy
+    }
+}
