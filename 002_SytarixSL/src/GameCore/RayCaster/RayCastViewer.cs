@@ -757,6 +757,12 @@ namespace Sytarix.SL.GameCore.RayCaster
 
             foreach (RayCastObject ob in Map.Objects)
             {
+                // the player is one of the map's objects, but is not drawn in its own view
+                if (ob == Player)
+                {
+                    continue;
+                }
+
                 int xpos = (int)ob.Position.X;
                 int ypos = (int)ob.Position.Y;
                 RayCastCell cell = ob.Cell;
