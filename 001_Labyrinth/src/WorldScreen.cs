@@ -42,7 +42,6 @@ public sealed class WorldScreen : IGameScreen
     {
         this.game = game;
         this.device = device;
-        spriteBatch = new SpriteBatch(device);
 
         loading = new ToggleState();
         loading.Enabled = true;

@@ -39,7 +39,6 @@ public sealed class ContentTests
     {
         host.Run(() =>
         {
-            GameHost.HoldKeys();
             WorldScreen screen = ScreenTests.OpenWorld(host, 0);
             WorldManager world = GameHost.Field<WorldManager>(screen, "world");
             Player player = GameHost.Field<Player>(screen, "player");

@@ -17,8 +17,12 @@ public sealed class ScreenTests
         this.host = host;
     }
 
+    /// <summary>
+    /// Opens the world of a seeded maze with no key held.
+    /// </summary>
     public static WorldScreen OpenWorld(GameHost host, int monsters = 3)
     {
+        GameHost.HoldKeys();
         Fonts.Maze = new Maze(32, 32, 7, monsters);
         WorldScreen screen = new WorldScreen();
         host.Game.SetCurrentScreen(screen);
@@ -74,7 +78,6 @@ public sealed class ScreenTests
     {
         host.Run(() =>
         {
-            GameHost.HoldKeys();
             WorldScreen screen = OpenWorld(host);
             WorldManager world = GameHost.Field<WorldManager>(screen, "world");
             Player player = GameHost.Field<Player>(screen, "player");
@@ -99,7 +102,6 @@ public sealed class ScreenTests
     {
         host.Run(() =>
         {
-            GameHost.HoldKeys();
             WorldScreen screen = OpenWorld(host);
             Player player = GameHost.Field<Player>(screen, "player");
 
@@ -127,7 +129,6 @@ public sealed class ScreenTests
     {
         host.Run(() =>
         {
-            GameHost.HoldKeys();
             WorldScreen screen = OpenWorld(host);
             Player player = GameHost.Field<Player>(screen, "player");
             WorldManager world = GameHost.Field<WorldManager>(screen, "world");
@@ -150,7 +151,6 @@ public sealed class ScreenTests
     {
         host.Run(() =>
         {
-            GameHost.HoldKeys();
             WorldScreen screen = OpenWorld(host);
             Player player = GameHost.Field<Player>(screen, "player");
             Point exit = Fonts.Maze.GetExit();
