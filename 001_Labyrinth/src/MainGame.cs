@@ -36,9 +36,12 @@ public sealed class MainGame : Game
         graphics.PreferredBackBufferWidth = (int) parameters["Width"];
         graphics.PreferredBackBufferHeight = (int) parameters["Height"];
         // A seed string is turned into an int by its hash; an empty or missing seed uses the tick
-        // count.
+        // count. The hash is made here, as string.GetHashCode differs from run to run.
+        var seedHash = 0;
+        foreach (var c in parameters.ContainsKey("Seed") ? parameters["Seed"].ToString() : string.Empty)
+            seedHash = unchecked(seedHash * 31 + c);
         GameSettings.TimeOfDay = (parameters.ContainsKey("Seed") && parameters["Seed"].ToString() != string.Empty
-            ? parameters["Seed"].GetHashCode()
+            ? seedHash
             : Environment.TickCount);
     }
 

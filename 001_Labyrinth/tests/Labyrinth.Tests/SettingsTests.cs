@@ -37,7 +37,16 @@ public sealed class SettingsTests : IDisposable
 
         Assert.Equal(640, host.Game.GraphicsDevice.PresentationParameters.BackBufferWidth);
         Assert.Equal(400, host.Game.GraphicsDevice.PresentationParameters.BackBufferHeight);
-        Assert.Equal("abc".GetHashCode(), GameSettings.TimeOfDay);
+        // The same seed text gives the same maze seed in every run; another text another seed.
+        Assert.Equal(96354, GameSettings.TimeOfDay);
+
+        File.WriteAllLines("Settings.txt", new[] { "Fullscreen=false", "Width=640", "Height=400", "Seed=abd" });
+        host.Run(() =>
+        {
+            host.Game.Dispose();
+            host.Game = new MainGame();
+        });
+        Assert.Equal(96355, GameSettings.TimeOfDay);
     }
 
     [Fact]
