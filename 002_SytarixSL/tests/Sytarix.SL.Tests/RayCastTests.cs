@@ -159,6 +159,35 @@ namespace Sytarix.SL.Tests
             Assert.True(red(Render(viewer)));
         }
 
+        [Fact]
+        public void SkyWrapsAroundItsRightEdgeAndARaisedCellNeedsNoWallTexture()
+        {
+            RayCastMap map = Walled(5, 9);
+            map.BackgroundTexture = new Texture(640, 100);
+            for (int i = 0; i < map.BackgroundTexture.Pixels.Length; i++)
+                map.BackgroundTexture.Pixels[i] = unchecked((int)0xFF000000) | (i % 640);
+            map.SetFloorHeight(2, 6, 24);
+            RayCastViewer viewer = Viewer(map, 288, RayCastOptions.MultiHeightWalls | RayCastOptions.TexturedFloor);
+            double pixelAngle = 639 / (2 * Math.PI);
+
+            // the first frame draws sky columns 0..319; the second starts at 508 and wraps at 640
+            Assert.Equal(319, Render(viewer)[319] & 0xFFFF);
+            viewer.PlayerViewAngle = 508.5 / pixelAngle;
+            int[] pixels = Render(viewer);
+            Assert.Equal(186, pixels[318] & 0xFFFF);
+            Assert.Equal(187, pixels[319] & 0xFFFF);
+
+            // a window ending exactly at the right edge is one copy
+            viewer.PlayerViewAngle = 320.5 / pixelAngle;
+            Assert.Equal(639, Render(viewer)[319] & 0xFFFF);
+
+            // looking east at the raised cell without a wall: the floor before it and on it shows
+            viewer.PlayerViewAngle = 0;
+            pixels = Render(viewer);
+            Assert.Equal(unchecked((int)0xFF00FF00), pixels[160 + 230 * 320]);
+            Assert.Contains(unchecked((int)0xFF00FF00), Enumerable.Range(100, 40).Select(y => pixels[160 + y * 320]));
+        }
+
         [Theory]
         [InlineData(RayCastOptions.None, false, false)]
         [InlineData(RayCastOptions.TexturedFloor, true, false)]

@@ -287,7 +287,7 @@ namespace Sytarix.SL.GameCore.RayCaster
                 // When the visible 320-pixel window would run past the sky's right edge, the draw
                 // is split into the tail of the texture followed by its start, wrapping the sky
                 // around.
-                if (xOffset + _renderWidth < Map.BackgroundTexture.Width)
+                if (xOffset + _renderWidth <= Map.BackgroundTexture.Width)
                 {
                     // entire background fits
                     Map.BackgroundTexture.GetTexture(_renderBuffer, 0, 0, xOffset, 0, 320, yend);
@@ -298,7 +298,7 @@ namespace Sytarix.SL.GameCore.RayCaster
                     int remaining = Map.BackgroundTexture.Width - xOffset;
                     int start = _renderWidth - remaining;
                     Map.BackgroundTexture.GetTexture(_renderBuffer, 0, 0, xOffset, 0, remaining, yend);
-                    Map.BackgroundTexture.GetTexture(_renderBuffer, remaining - 1, 0, 0, 0, start, yend);
+                    Map.BackgroundTexture.GetTexture(_renderBuffer, remaining, 0, 0, 0, start, yend);
                 }
             }
             else
@@ -558,11 +558,12 @@ namespace Sytarix.SL.GameCore.RayCaster
                             {
                                 int scale = theight;
                                 Texture texture = ctexture.WallTexture;
-                                int[] pixels = texture.Pixels;
-                                int pwidth = texture.Width;
 
                                 if (texture != null)
                                 {
+                                    int[] pixels = texture.Pixels;
+                                    int pwidth = texture.Width;
+
                                     if (sample > pixels.Length)
                                     {
                                         sample %= pixels.Length;
