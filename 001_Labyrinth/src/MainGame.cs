@@ -37,10 +37,11 @@ public sealed class MainGame : Game
         graphics.PreferredBackBufferHeight = (int) parameters["Height"];
         // A seed string is turned into an int by its hash; an empty or missing seed uses the tick
         // count. The hash is made here, as string.GetHashCode differs from run to run.
+        var seed = parameters.ContainsKey("Seed") ? parameters["Seed"].ToString() : string.Empty;
         var seedHash = 0;
-        foreach (var c in parameters.ContainsKey("Seed") ? parameters["Seed"].ToString() : string.Empty)
+        foreach (var c in seed)
             seedHash = unchecked(seedHash * 31 + c);
-        GameSettings.TimeOfDay = (parameters.ContainsKey("Seed") && parameters["Seed"].ToString() != string.Empty
+        GameSettings.TimeOfDay = (seed != string.Empty
             ? seedHash
             : Environment.TickCount);
     }
