@@ -318,7 +318,7 @@ public sealed class AnimatedMonster : PlayerCharacter
         // Light brightness falls off as 1 / distance, and dividing by the clamped distance never
         // divides by zero.
         model.PointLights[0].Color = new Vector3(1.0f, 1.0f, 1.0f) / distance;
-        model.PointLights[0].Position = viewVector;
+        model.PointLights[0].Position = GetPosition() + viewVector;
 
         model.Draw();
     }

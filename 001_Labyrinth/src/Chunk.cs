@@ -277,7 +277,7 @@ public sealed class Chunk
         blockAtPosition = block;
 
         // A block on the chunk border changes what the neighbour's faces can see, so that
-        // neighbour must be rebuilt too. Only the first matching side is marked.
+        // neighbour must be rebuilt too. A corner block marks both its x and its z neighbour.
         if (x == 0 && GetWestChunk() != null)                                  // Minimum X on the chunk, update west
         {
             GetWestChunk().MarkDirty();
@@ -286,7 +286,8 @@ public sealed class Chunk
         {
             GetEastChunk().MarkDirty();
         }
-        else if (z == 0 && GetNorthChunk() != null)                            // Minimum Z on the chunk, update north
+
+        if (z == 0 && GetNorthChunk() != null)                                 // Minimum Z on the chunk, update north
         {
             GetNorthChunk().MarkDirty();
         }

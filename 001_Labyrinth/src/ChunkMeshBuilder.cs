@@ -325,8 +325,8 @@ public sealed class ChunkMeshBuilder : IBlockMeshBuilder
 
         indices.CopyTo(ch_indices);
 
-        // With no faces nothing is uploaded, so the previous buffers are kept and the dirty flag
-        // stays set.
+        // With no faces nothing is uploaded: the previous buffers are dropped and the chunk is
+        // marked clean, as after an upload.
         if (ch_verts.Length > 0 && ch_indices.Length > 0)
         {
             // Both buffers are replaced and filled under uploadLock, so code that takes the same
@@ -339,7 +339,16 @@ public sealed class ChunkMeshBuilder : IBlockMeshBuilder
                 c.GetOpaqueVertexBuffer().SetData(ch_verts);
                 c.GetOpaqueIndexBuffer().SetData(ch_indices);
 
-                // The chunk is marked clean only after a successful upload.
+                // The chunk is marked clean once its buffers hold its faces.
+                c.ClearDirty();
+            }
+        }
+        else
+        {
+            lock (c.uploadLock)
+            {
+                c.SetOpaqueVertexBuffer(null);
+                c.SetOpaqueIndexBuffer(null);
                 c.ClearDirty();
             }
         }

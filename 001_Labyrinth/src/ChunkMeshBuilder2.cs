@@ -78,8 +78,8 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
         // same lock never sees a half-uploaded mesh.
         lock (chunk.uploadLock)
         {
-            // An empty mesh skips the upload, and the chunk keeps whatever buffers it had before.
-            // The dirty flag is still cleared below.
+            // An empty mesh uploads nothing and drops the buffers the chunk had before, so the
+            // removed faces are no longer drawn. The dirty flag is cleared below.
             if (vertices.Length > 0 && indices.Length > 0)
             {
                 chunk.SetOpaqueVertexBuffer(new DynamicVertexBuffer(m_GraphicsDevice, typeof(VertexPositionBlock), vertices.Length, BufferUsage.WriteOnly));
@@ -87,6 +87,11 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
 
                 chunk.GetOpaqueVertexBuffer().SetData(vertices);
                 chunk.GetOpaqueIndexBuffer().SetData(indices);
+            }
+            else
+            {
+                chunk.SetOpaqueVertexBuffer(null);
+                chunk.SetOpaqueIndexBuffer(null);
             }
 
             if (vertices2.Length > 0 && indices2.Length > 0)
@@ -96,6 +101,11 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
 
                 chunk.GetTransparentVertexBuffer().SetData<VertexPositionBlock>(vertices2);
                 chunk.GetTransparentIndexBuffer().SetData(indices2);
+            }
+            else
+            {
+                chunk.SetTransparentVertexBuffer(null);
+                chunk.SetTransparentIndexBuffer(null);
             }
 
             chunk.ClearDirty();

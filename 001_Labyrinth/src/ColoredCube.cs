@@ -169,9 +169,8 @@ public sealed class ColoredCube : IWorldTransform
         if (vb == null || ib == null)
             LoadResources(device);
 
-        // The scale vector passes sz as Y and sy as Z, so the constructor's y and z sizes are
-        // swapped in world space.
-        Fonts.BasicEffect.World = Matrix.Identity * Matrix.CreateScale(new Vector3(sx, sz, sy)) * GetWorldMatrix();
+        // The constructor's x, y and z sizes scale the unit box along the same axes.
+        Fonts.BasicEffect.World = Matrix.Identity * Matrix.CreateScale(new Vector3(sx, sy, sz)) * GetWorldMatrix();
         Fonts.BasicEffect.View = SharedHandles.primaryHandle.GetView();
         Fonts.BasicEffect.Projection = SharedHandles.primaryHandle.GetProjection();
 

@@ -31,10 +31,10 @@ public sealed class MainGame : Game
         if (parameters == null || parameters.Count == 0)
             return;
 
-        // Throws if the file sets some keys but leaves out Fullscreen, Width or Height.
-        graphics.IsFullScreen = (bool) parameters["Fullscreen"];
-        graphics.PreferredBackBufferWidth = (int) parameters["Width"];
-        graphics.PreferredBackBufferHeight = (int) parameters["Height"];
+        // A key the file leaves out keeps the graphics manager's default.
+        if (parameters.TryGetValue("Fullscreen", out var fullscreen)) graphics.IsFullScreen = (bool) fullscreen;
+        if (parameters.TryGetValue("Width", out var width)) graphics.PreferredBackBufferWidth = (int) width;
+        if (parameters.TryGetValue("Height", out var height)) graphics.PreferredBackBufferHeight = (int) height;
         // A seed string is turned into an int by its hash; an empty or missing seed uses the tick
         // count. The hash is made here, as string.GetHashCode differs from run to run.
         var seed = parameters.ContainsKey("Seed") ? parameters["Seed"].ToString() : string.Empty;
@@ -79,7 +79,7 @@ public sealed class MainGame : Game
                 File.WriteAllLines("Settings.txt", lines);
             }
 
-            var stream = new StreamReader("Settings.txt");
+            using var stream = new StreamReader("Settings.txt");
 
             while (!stream.EndOfStream)
             {

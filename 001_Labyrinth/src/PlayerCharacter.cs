@@ -409,7 +409,7 @@ public class PlayerCharacter : Entity {
         headTransform = Matrix.CreateRotationY(GetYaw()) * Matrix.CreateTranslation(position + new Vector3(0f, 1.387500f, 0f));
 
         leftLegTransform = Matrix.CreateTranslation(new Vector3(-0.325f, -0.25f, 0f)) * Matrix.CreateRotationX(angle1) * Matrix.CreateRotationY(GetYaw()) * Matrix.CreateTranslation(new Vector3(0.325f, 0.25f, 0f)) * Matrix.CreateTranslation(position + new Vector3(-0.325f, 0.9225f, 0f));
-        rightLegTransform = Matrix.CreateTranslation(new Vector3(0.325f, -0.25f, 0f)) * Matrix.CreateRotationX(MathHelper.ToRadians(80)) * Matrix.CreateRotationY(GetYaw()) * Matrix.CreateTranslation(new Vector3(-0.325f, 0.25f, 0f)) * Matrix.CreateTranslation(position + new Vector3(0.325f, 0.9225f, 0f));
+        rightLegTransform = Matrix.CreateTranslation(new Vector3(0.325f, -0.25f, 0f)) * Matrix.CreateRotationX(angle) * Matrix.CreateRotationY(GetYaw()) * Matrix.CreateTranslation(new Vector3(-0.325f, 0.25f, 0f)) * Matrix.CreateTranslation(position + new Vector3(0.325f, 0.9225f, 0f));
 
         // The newest history entry was added at the start of this Update, before any movement, so
         // this compares the position after this tick's gravity, jump and walking with the one
@@ -423,6 +423,8 @@ public class PlayerCharacter : Entity {
 
         if (!isGrounded) {
             isAirborne = true;
+        } else {
+            isAirborne = false;
         }
 
         // The emitter follows the body every tick. The listener is fetched last, so a footstep

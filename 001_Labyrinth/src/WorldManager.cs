@@ -225,8 +225,7 @@ public sealed class WorldManager
         Console.WriteLine("LOADED {0} CHUNKS IN {1}ms.", GetChunks().Length, sw.ElapsedMilliseconds);
 
         Console.WriteLine("LOADING IN MESH DATA.");
-        // The stopwatch is started without a reset, so the second timing includes the first.
-        sw.Start();
+        sw.Restart();
         RenderAll();
         sw.Stop();
         Console.WriteLine("LOADED {0} CHUNK MEHSES IN {1}ms.", GetChunks().Length, sw.ElapsedMilliseconds);

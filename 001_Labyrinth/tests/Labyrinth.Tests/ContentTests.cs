@@ -58,6 +58,10 @@ public sealed class ContentTests
             host.Frames(120);
             Assert.True(player.GetHealth() < 100);
             Assert.Equal(MonsterState.Human, monster.GetState());
+
+            // Its light stands one unit in front of it.
+            monster.Draw(host.Game.GraphicsDevice);
+            Assert.Equal(1f, Vector3.Distance(monster.GetPosition(), monster.model.PointLights[0].Position), 3);
             screen.Initialize();
         });
     }

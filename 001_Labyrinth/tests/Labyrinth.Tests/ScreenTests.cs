@@ -94,6 +94,18 @@ public sealed class ScreenTests
 
             screen.Initialize();
             Assert.True(world.loadThread.Join(2000));
+
+            // A chunk emptied of its blocks draws nothing once it is rebuilt.
+            Chunk chunk = world.GetChunks()[0];
+            System.Array.Clear(chunk.GetBlocks());
+            world.GetRenderer().BuildMesh(chunk);
+            Assert.Null(chunk.GetOpaqueVertexBuffer());
+
+            // A box is drawn at its own width, height and depth.
+            ColoredCube cube = new ColoredCube(1f, 2f, 3f);
+            cube.SetWorldMatrix(Matrix.Identity);
+            cube.UnloadResources(host.Game.GraphicsDevice);
+            Assert.Equal(Matrix.CreateScale(1f, 2f, 3f), Fonts.BasicEffect.World);
         });
     }
 

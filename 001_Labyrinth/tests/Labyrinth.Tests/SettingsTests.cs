@@ -40,7 +40,8 @@ public sealed class SettingsTests : IDisposable
         // The same seed text gives the same maze seed in every run; another text another seed.
         Assert.Equal(96354, GameSettings.TimeOfDay);
 
-        File.WriteAllLines("Settings.txt", new[] { "Fullscreen=false", "Width=640", "Height=400", "Seed=abd" });
+        // A file may set only some of the keys.
+        File.WriteAllLines("Settings.txt", new[] { "Seed=abd" });
         host.Run(() =>
         {
             host.Game.Dispose();

@@ -53,10 +53,10 @@ public sealed class WorldCoreTests : IDisposable
     {
         WorldManager world = BuildWorld();
         AssertColumn(world, 3, 4, BlockType.None, BlockType.None, BlockType.None);
-        AssertColumn(world, 3, 6, BlockType.Gray, BlockType.Gray, BlockType.Gray);
+        AssertColumn(world, 3, 6, BlockType.Black, BlockType.Black, BlockType.Black);
 
         Point exit = Fonts.Maze.GetExit();
-        AssertColumn(world, exit.X * 2, exit.Y * 2, BlockType.Gray, BlockType.Gray, BlockType.Gray);
+        AssertColumn(world, exit.X * 2, exit.Y * 2, BlockType.Black, BlockType.Black, BlockType.Black);
 
         // Opened, both blocks of the exit cell get the exit, the next cell does not.
         Fonts.Maze.GetGrid()[exit.X, exit.Y] = 0;
@@ -67,7 +67,7 @@ public sealed class WorldCoreTests : IDisposable
 
         AssertColumn(world, exit.X * 2, exit.Y * 2, BlockType.ExitBody, BlockType.ExitBody, BlockType.ExitTop);
         AssertColumn(world, exit.X * 2 + 1, exit.Y * 2 + 1, BlockType.ExitBody, BlockType.ExitBody, BlockType.ExitTop);
-        Assert.Equal(BlockType.Gray, world.GetBlock(exit.X * 2 + 1, 5, exit.Y * 2 + 2).Type);
+        Assert.Equal(BlockType.Black, world.GetBlock(exit.X * 2 + 1, 5, exit.Y * 2 + 2).Type);
         // The player walks into the exit's body; its top is solid.
         Assert.False(world.GetBlock(exit.X * 2, 5, exit.Y * 2).Solid);
         Assert.True(world.GetBlock(exit.X * 2, 7, exit.Y * 2).Solid);
@@ -127,6 +127,20 @@ public sealed class WorldCoreTests : IDisposable
     }
 
     [Fact]
+    public void ACornerBlockMarksBothNeighbourChunksForRebuild()
+    {
+        WorldManager world = new WorldManager(null, null, new ToggleState(), null, 2, 2);
+        for (int i = 0; i < 4; i++)
+            world.GetChunks()[i] = new Chunk(world, i / 2 * GameSettings.ChunkWidth, 0, i % 2 * GameSettings.ChunkDepth);
+
+        world.SetBlock(GameSettings.ChunkWidth, 6, GameSettings.ChunkDepth, Block.Dirt);
+
+        Assert.True(world.GetChunkOrNull(0, 1).IsDirty());
+        Assert.True(world.GetChunkOrNull(1, 0).IsDirty());
+        Assert.False(world.GetChunkOrNull(0, 0).IsDirty());
+    }
+
+    [Fact]
     public void TestCollideSeesAlongTheCorridorButNotThroughWallsOrBehind()
     {
         WorldManager world = BuildWorld();
@@ -183,6 +197,18 @@ public sealed class WorldCoreTests : IDisposable
 
         Assert.Equal(5f, body.GetPosition().Y);
         Assert.True(body.IsGrounded());
+
+        // Landed, it walks again, its legs swinging opposite ways.
+        body.SetYaw(-MathHelper.PiOver2);
+        body.GridX(1);
+        for (int i = 0; i < 5; i++)
+            body.Update(Tick, listener);
+
+        Assert.True(body.IsWalking());
+        Vector3 left = Vector3.TransformNormal(Vector3.Up, body.GetLeftLegTransform());
+        Vector3 right = Vector3.TransformNormal(Vector3.Up, body.GetRightLegTransform());
+        Assert.True(left.Y < 0.999f);
+        Assert.True(Vector3.Distance(left * new Vector3(-1f, 1f, -1f), right) < 0.001f);
     }
 
     [Fact]

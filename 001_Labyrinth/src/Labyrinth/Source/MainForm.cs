@@ -21,7 +21,7 @@ namespace Labyrinth.Source
 
         private void ReadData(string fileName)
         {
-            StreamReader sr = new StreamReader(fileName);
+            using StreamReader sr = new StreamReader(fileName);
             string data = sr.ReadLine();  //Read first line - data, contains field size
             string[] size = data.Split(" ".ToCharArray(),2);
             // The first number on the header line is the height and the second is the width.

@@ -35,7 +35,7 @@ namespace Labyrinth.BloxEngine.Core
         public static Block ExitTop = new Block(BlockType.ExitTop);
         public static Block ExitBody = new Block(BlockType.ExitBody);
         public static Block Gray = new Block(BlockType.Gray);
-        public static Block Black = new Block(BlockType.Gray);
+        public static Block Black = new Block(BlockType.Black);
         public override bool Equals(object obj)
         {
             if (obj == null)

@@ -11,7 +11,8 @@ namespace Labyrinth.BloxEngine.Core
         ExitTop,
         ExitBody,
         Gray,
-        Water
+        Water,
+        Black
     }
 
     /// <summary>
