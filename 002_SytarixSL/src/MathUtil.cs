@@ -19,12 +19,11 @@ namespace Sytarix.SL
         public static T Clamp<T>(T value, T min, T max)
             where T : IComparable<T>
         {
-            // Comparing against exactly -1 and 1 depends on CompareTo returning those values.
-            // Other implementations may return any negative or positive number.
-            if (value.CompareTo(min) == -1)
+            // CompareTo may return any negative or positive number, e.g. the difference for a short.
+            if (value.CompareTo(min) < 0)
                 return min;
 
-            if (value.CompareTo(max) == 1)
+            if (value.CompareTo(max) > 0)
                 return max;
 
             return value;

@@ -88,7 +88,7 @@ namespace Sytarix.SL.GameCore
         {
             BitmapImage image = new BitmapImage();
             // CreateOptions None makes the image decode immediately, so the pixel size is known
-            // once SetSource returns. The other overloads keep the default options.
+            // once SetSource returns.
             image.CreateOptions = BitmapCreateOptions.None;
             image.SetSource(ResourceHelper.GetResourceStream(resourceName));
 
@@ -98,6 +98,7 @@ namespace Sytarix.SL.GameCore
         public static Texture LoadFromResource(Type type, string resourceName)
         {
             BitmapImage image = new BitmapImage();
+            image.CreateOptions = BitmapCreateOptions.None;
             image.SetSource(ResourceHelper.GetResourceStream(type, resourceName));
 
             return new Texture(image);
@@ -106,6 +107,7 @@ namespace Sytarix.SL.GameCore
         public static Texture LoadFromResource(Assembly assembly, string resourceName)
         {
             BitmapImage image = new BitmapImage();
+            image.CreateOptions = BitmapCreateOptions.None;
             image.SetSource(ResourceHelper.GetResourceStream(assembly, resourceName));
 
             return new Texture(image);

@@ -74,7 +74,8 @@ namespace Sytarix.SL.GameCore
                             _frameIncrement *= -1;
                         }
 
-                        _currentFrame += _frameIncrement;
+                        // A single frame is both ends, so the modulo keeps it at frame 0.
+                        _currentFrame = (_currentFrame + _frameIncrement) % FrameSet.FrameCount;
                     }
 
                     OnNewFrame(EventArgs.Empty);

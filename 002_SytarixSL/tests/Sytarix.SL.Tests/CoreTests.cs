@@ -22,11 +22,12 @@ namespace Sytarix.SL.Tests
         }
 
         [Theory]
-        [InlineData(false, "1230123")]
-        [InlineData(true, "1232101")]
-        public void AnimationSequenceLoopsOrBounces(bool autoReverse, string expected)
+        [InlineData(false, "1230123", 4)]
+        [InlineData(true, "1232101", 4)]
+        [InlineData(true, "000", 1)]
+        public void AnimationSequenceLoopsOrBounces(bool autoReverse, string expected, int count)
         {
-            TextureFrameSet frames = Host.Strip(4);
+            TextureFrameSet frames = Host.Strip(count);
             frames.AutoReverse = autoReverse;
             TextureAnimationSequence sequence = new TextureAnimationSequence(frames);
 
@@ -92,15 +93,17 @@ namespace Sytarix.SL.Tests
         [Fact]
         public void KeyboardFollowsKeysAndClearsOnFocusLoss()
         {
+            // the root visual is set up first, as the handler attaches to it on first use
+            Canvas root = Host.Root;
             KeyboardHandler keys = KeyboardHandler.Instance;
 
-            Host.Root.RaiseKeyDown(Key.Left);
-            Host.Root.RaiseKeyDown(Key.Up);
-            Host.Root.RaiseKeyUp(Key.Left);
+            root.RaiseKeyDown(Key.Left);
+            root.RaiseKeyDown(Key.Up);
+            root.RaiseKeyUp(Key.Left);
             Assert.False(keys.IsKeyPressed(Key.Left));
             Assert.True(keys.IsKeyPressed(Key.Up));
 
-            Host.Root.RaiseLostFocus();
+            root.RaiseLostFocus();
             Assert.False(keys.IsKeyPressed(Key.Up));
         }
 
@@ -154,6 +157,8 @@ namespace Sytarix.SL.Tests
         {
             Assert.Equal(5, MathUtil.Clamp(9, 0, 5));
             Assert.Equal(0.0, MathUtil.Clamp(-1.5, 0.0, 5.0));
+            Assert.Equal((short)5, MathUtil.Clamp((short)1000, (short)0, (short)5));
+            Assert.Equal((byte)10, MathUtil.Clamp((byte)0, (byte)10, (byte)20));
             Assert.Equal(25, MathUtil.DistanceSquared(new Point(0, 0), new Point(3, 4)));
             Assert.False(new IntegerRect(3, 0, 0, 0).IsEmpty());
             Assert.Contains("ViewerImage", ResourceHelper.GetResourceString(typeof(RayCastViewer), "RayCastViewer.xml"));

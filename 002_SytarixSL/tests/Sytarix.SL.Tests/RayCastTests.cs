@@ -90,6 +90,13 @@ namespace Sytarix.SL.Tests
             o.Angle = Math.PI / 4;
             map.MoveObject(o, 20);
             Assert.Equal(new Point(120, 120), o.Position);
+
+            // the map's edge blocks like a wall, 15 units short
+            o.Position = new Point(32, 96);
+            o.Angle = Math.PI;
+            for (int i = 0; i < 3; i++)
+                map.MoveObject(o, 10);
+            Assert.Equal(22, o.Position.X, 6);
         }
 
         [Fact]
@@ -119,6 +126,12 @@ namespace Sytarix.SL.Tests
             Assert.Contains(o, removed);
             Assert.Null(o.Map);
             Assert.Empty(map.GetCell(1, 2).Objects);
+
+            // the cleared removal is not done again at the next update
+            map.AddObject(o);
+            Viewer(map, 96).Update(0);
+            Assert.Single(removed, o);
+            Assert.Same(map, o.Map);
         }
 
         [Fact]
@@ -151,6 +164,7 @@ namespace Sytarix.SL.Tests
             o.AddAnimation("idle", new TextureAnimationSequence(new TextureFrameSet(Host.Solid(32, 32, Host.Red).Bitmap, 32, 32, 1, 0, 0)));
             o.CurrentAnimation = "idle";
             map.AddObject(o);
+            map.AddObject(new RayCastObject { Position = new Point(200, 180) });
             RayCastViewer viewer = Viewer(map, 96);
 
             Func<int[], bool> red = p => p.Any(c => (c & 0xFFFF) == 0 && (c & 0xFF0000) != 0);

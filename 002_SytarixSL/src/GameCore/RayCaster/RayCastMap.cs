@@ -69,6 +69,8 @@ namespace Sytarix.SL.GameCore.RayCaster
                 // ObjectRemoved for each object.
                 RemoveObjectInternal(_objects.First.Value);
             }
+
+            _removedObjects.Clear();
         }
 
         public void AddObject(RayCastObject gameObject)
@@ -306,26 +308,25 @@ namespace Sytarix.SL.GameCore.RayCaster
             if (nextx < ox)
             {
                 wallCheckX = nextx - left;
-                // Neighbours are looked up before it is known that the move crosses into them, so
-                // an object in an edge cell throws from GetCell.
-                horzEmpty = (GetCell(row, col - 1).FloorHeight <= floorCheck);
+                // A neighbour outside the map blocks like a wall.
+                horzEmpty = IsCellInMap(row, col - 1) && (GetCell(row, col - 1).FloorHeight <= floorCheck);
             }
             else
             {
                 wallCheckX = nextx - right;
-                horzEmpty = (GetCell(row, col + 1).FloorHeight <= floorCheck);
+                horzEmpty = IsCellInMap(row, col + 1) && (GetCell(row, col + 1).FloorHeight <= floorCheck);
             }
 
 
             if (nexty < oy)
             {
                 wallCheckY = nexty - top;
-                vertEmpty = (GetCell(row - 1, col).FloorHeight <= floorCheck);
+                vertEmpty = IsCellInMap(row - 1, col) && (GetCell(row - 1, col).FloorHeight <= floorCheck);
             }
             else
             {
                 wallCheckY = nexty - bottom;
-                vertEmpty = (GetCell(row + 1, col).FloorHeight <= floorCheck);
+                vertEmpty = IsCellInMap(row + 1, col) && (GetCell(row + 1, col).FloorHeight <= floorCheck);
             }
 
             double actualNextX = o.Position.X;

@@ -49,8 +49,12 @@ namespace Sytarix.SL.GameCore.RayCaster
             {
                 if (value != _map)
                 {
-                    // Handlers are attached only to the new map. The old map's handlers stay
-                    // subscribed.
+                    // The old map's handlers are detached before the new map's are attached.
+                    if (_map != null)
+                    {
+                        _map.ObjectAdded -= new EventHandler<RayCastObjectEventArgs>(Map_ObjectAdded);
+                        _map.ObjectRemoved -= new EventHandler<RayCastObjectEventArgs>(Map_ObjectRemoved);
+                    }
                     _map = value;
                     UpdateMap();
                     if (_map != null)

@@ -758,8 +758,9 @@ namespace Sytarix.SL.GameCore.RayCaster
 
             foreach (RayCastObject ob in Map.Objects)
             {
-                // the player is one of the map's objects, but is not drawn in its own view
-                if (ob == Player)
+                // the player is one of the map's objects, but is not drawn in its own view; an
+                // object with no animation chosen has no views and nothing to draw
+                if (ob == Player || ob.Texture == null)
                 {
                     continue;
                 }
