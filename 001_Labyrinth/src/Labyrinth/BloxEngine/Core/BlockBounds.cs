@@ -41,7 +41,7 @@ namespace Labyrinth.BloxEngine.Core
         }
 
         /// <summary>
-        /// Every side of a block shows the block's own tile.
+        /// Every side of a block shows the block's own tile; Black has none and shows the gray one.
         /// </summary>
         public static BlockTexture GetBlockSides(BlockType type, int side)
         {
