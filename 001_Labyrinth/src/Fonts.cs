@@ -24,7 +24,7 @@ public static class Fonts
         TerrainFX = new TerrainFX(device);
 
         // Two blocks make one maze cell across the whole world.
-        int cells = GameSettings.ChunkSizeX * GameSettings.ChunkWidth / 2;
-        Maze = new Maze(cells, cells, GameSettings.TimeOfDay, 3);
+        int cells = GameSettings.WorldSizeInChunks * GameSettings.ChunkWidth / 2;
+        Maze = new Maze(cells, cells, GameSettings.Seed, 3);
     }
 }

@@ -41,7 +41,7 @@ public sealed class MainGame : Game
         var seedHash = 0;
         foreach (var c in seed)
             seedHash = unchecked(seedHash * 31 + c);
-        GameSettings.TimeOfDay = (seed != string.Empty
+        GameSettings.Seed = (seed != string.Empty
             ? seedHash
             : Environment.TickCount);
     }

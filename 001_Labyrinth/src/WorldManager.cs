@@ -45,10 +45,10 @@ public sealed class WorldManager
 
         graphics = gd;
         // The world is a flat dimX by dimZ grid of chunks; the two sizes are kept in
-        // GameSettings.MinHeight and SeaLevel, which every bounds check reads.
+        // GameSettings.ChunkCountX and ChunkCountZ, which every bounds check reads.
         chunks = new Chunk[dimX * dimZ];
-        GameSettings.MinHeight = dimX;
-        GameSettings.SeaLevel = dimZ;
+        GameSettings.ChunkCountX = dimX;
+        GameSettings.ChunkCountZ = dimZ;
 
         chunkQ = new Queue<int>();
 
@@ -238,9 +238,9 @@ public sealed class WorldManager
         IChunkRenderer gen = new MazeChunkGenerator();
         NoiseGenerator noise = new PerlinNoise(seed);
 
-        for (int i = 0; i < GameSettings.MinHeight; i++)
+        for (int i = 0; i < GameSettings.ChunkCountX; i++)
         {
-            for (int j = 0; j < GameSettings.SeaLevel; j++)
+            for (int j = 0; j < GameSettings.ChunkCountZ; j++)
             {
                 GetChunks()[BlockBounds.GetChunkIndexByXZ(i, j)] = new Chunk(this, i * GameSettings.ChunkWidth, 0, j * GameSettings.ChunkDepth);
                 gen.Generate(noise, GetChunks()[BlockBounds.GetChunkIndexByXZ(i, j)]);
@@ -628,13 +628,13 @@ public sealed class WorldManager
         // uses block coordinates with a height of 128.
         if (x2)
         {
-            if (x < 0 || x >= GameSettings.MinHeight || z < 0 || z >= GameSettings.SeaLevel)
+            if (x < 0 || x >= GameSettings.ChunkCountX || z < 0 || z >= GameSettings.ChunkCountZ)
                 return true;
             else
                 return false;
         }
 
-        if (x < 0 || x >= GameSettings.MinHeight * GameSettings.ChunkWidth || y < 0 || y >= 128 || z < 0 || z >= GameSettings.SeaLevel * GameSettings.ChunkDepth)
+        if (x < 0 || x >= GameSettings.ChunkCountX * GameSettings.ChunkWidth || y < 0 || y >= 128 || z < 0 || z >= GameSettings.ChunkCountZ * GameSettings.ChunkDepth)
             return true;
         else
             return false;

@@ -46,8 +46,8 @@ public sealed class WorldScreen : IGameScreen
         loading = new ToggleState();
         loading.Enabled = true;
 
-        world = new WorldManager(this, game.Content, loading, device, GameSettings.ChunkSizeX, GameSettings.ChunkSizeX);
-        world.GenerateChunks(GameSettings.TimeOfDay);
+        world = new WorldManager(this, game.Content, loading, device, GameSettings.WorldSizeInChunks, GameSettings.WorldSizeInChunks);
+        world.GenerateChunks(GameSettings.Seed);
 
         // Maze cells are two blocks wide; the player stands in the middle of the start cell, on
         // the floor.

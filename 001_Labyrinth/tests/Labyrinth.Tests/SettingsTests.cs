@@ -38,7 +38,7 @@ public sealed class SettingsTests : IDisposable
         Assert.Equal(640, host.Game.GraphicsDevice.PresentationParameters.BackBufferWidth);
         Assert.Equal(400, host.Game.GraphicsDevice.PresentationParameters.BackBufferHeight);
         // The same seed text gives the same maze seed in every run; another text another seed.
-        Assert.Equal(96354, GameSettings.TimeOfDay);
+        Assert.Equal(96354, GameSettings.Seed);
 
         // A file may set only some of the keys.
         File.WriteAllLines("Settings.txt", new[] { "Seed=abd" });
@@ -47,7 +47,7 @@ public sealed class SettingsTests : IDisposable
             host.Game.Dispose();
             host.Game = new MainGame();
         });
-        Assert.Equal(96355, GameSettings.TimeOfDay);
+        Assert.Equal(96355, GameSettings.Seed);
     }
 
     [Fact]

@@ -10,15 +10,15 @@ using Xunit;
 public sealed class WorldCoreTests : IDisposable
 {
     private static readonly GameTime Tick = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60));
-    private readonly int minHeight = GameSettings.MinHeight;
-    private readonly int seaLevel = GameSettings.SeaLevel;
+    private readonly int chunkCountX = GameSettings.ChunkCountX;
+    private readonly int chunkCountZ = GameSettings.ChunkCountZ;
     private readonly Maze maze = Fonts.Maze;
 
     public void Dispose()
     {
         // WorldManager keeps the world's size in these two settings.
-        GameSettings.MinHeight = minHeight;
-        GameSettings.SeaLevel = seaLevel;
+        GameSettings.ChunkCountX = chunkCountX;
+        GameSettings.ChunkCountZ = chunkCountZ;
         Fonts.Maze = maze;
     }
 

@@ -19,11 +19,11 @@ namespace Labyrinth.BloxEngine.Core
         }
 
         /// <summary>
-        /// Index into the world's flat array of MinHeight x SeaLevel chunks.
+        /// Index into the world's flat array of ChunkCountX x ChunkCountZ chunks.
         /// </summary>
         public static int GetChunkIndexByXZ(int x, int z)
         {
-            return x * GameSettings.SeaLevel + z;
+            return x * GameSettings.ChunkCountZ + z;
         }
 
         /// <summary>
