@@ -19,8 +19,8 @@ public sealed class WorldManager
     private GraphicsDevice graphics;
     private Chunk[] chunks;
     private Queue<int> chunkQ;
-    private Dictionary<int, Entity> actDict;
-    private Dictionary<int, PlayerCharacter> renderableActDict;
+    private Dictionary<int, Entity> entities;
+    private Dictionary<int, PlayerCharacter> characters;
     private IBlockMeshBuilder renderer;
     private bool chunkLoaderState;
 
@@ -52,8 +52,8 @@ public sealed class WorldManager
 
         chunkQ = new Queue<int>();
 
-        actDict = new Dictionary<int, Entity>();
-        renderableActDict = new Dictionary<int, PlayerCharacter>();
+        entities = new Dictionary<int, Entity>();
+        characters = new Dictionary<int, PlayerCharacter>();
 
         // The thread is only created here; StartLoading starts it, and only while runState is
         // enabled.
@@ -66,9 +66,9 @@ public sealed class WorldManager
         return chunkLoaderState;
     }
 
-    private void SetChunkLoaderState(bool x)
+    private void SetChunkLoaderState(bool state)
     {
-        chunkLoaderState = x;
+        chunkLoaderState = state;
     }
 
     public Chunk[] GetChunks()
@@ -88,12 +88,12 @@ public sealed class WorldManager
 
     public Dictionary<int, Entity> GetEntities()
     {
-        return actDict;
+        return entities;
     }
 
     public Dictionary<int, PlayerCharacter> GetActors()
     {
-        return renderableActDict;
+        return characters;
     }
 
     public void StartLoading()
@@ -219,8 +219,8 @@ public sealed class WorldManager
         Stopwatch sw = new Stopwatch();
         Console.WriteLine("LOADING IN CHUNKDATA.");
         sw.Start();
-        // UnloadAll lights every chunk, and this must happen before RenderAll builds the meshes.
-        UnloadAll();
+        // LightAll lights every chunk, and this must happen before RenderAll builds the meshes.
+        LightAll();
         sw.Stop();
         Console.WriteLine("LOADED {0} CHUNKS IN {1}ms.", GetChunks().Length, sw.ElapsedMilliseconds);
 
@@ -261,7 +261,7 @@ public sealed class WorldManager
         }
     }
 
-    public void UnloadAll()
+    public void LightAll()
     {
         for (int i = 0; i < GetChunks().Length; i++)
         {
@@ -277,11 +277,11 @@ public sealed class WorldManager
         }
     }
 
-    public void RenderChunk(int x, int y)
+    public void RenderChunk(int x, int z)
     {
         Stopwatch sw = new Stopwatch();
         sw.Start();
-        GetRenderer().BuildMesh(GetChunkAt(x, y));
+        GetRenderer().BuildMesh(GetChunkAt(x, z));
         sw.Stop();
         Console.WriteLine(StringDecoder.DecodeString(388777005), sw.ElapsedMilliseconds);
     }
@@ -290,84 +290,84 @@ public sealed class WorldManager
     {
         // Only the entries queued before this point are processed, so anything queued during the
         // update waits for the next frame.
-        int left = idDeletionQ.Count;
+        int removals = idDeletionQ.Count;
 
         // Removals run before additions, so a remove and a re-add of the same id in one frame
         // leaves the entity present.
-        for (int i = 0; i < left; i++)
+        for (int i = 0; i < removals; i++)
         {
-            int idd = idDeletionQ.Dequeue();
+            int removedId = idDeletionQ.Dequeue();
 
-            if (actDict.ContainsKey(idd))
+            if (entities.ContainsKey(removedId))
             {
-                actDict.Remove(idd);
+                entities.Remove(removedId);
 
-                if (renderableActDict.ContainsKey(idd))
-                    renderableActDict.Remove(idd);
+                if (characters.ContainsKey(removedId))
+                    characters.Remove(removedId);
             }
         }
 
-        int left2 = actAdditionQ.Count;
+        int additions = actAdditionQ.Count;
 
-        for (int i = 0; i < left2; i++)
+        for (int i = 0; i < additions; i++)
         {
-            Tuple<Entity, int> t = actAdditionQ.Dequeue();
-            Entity a = t.Item1;
+            Tuple<Entity, int> entry = actAdditionQ.Dequeue();
+            Entity entity = entry.Item1;
 
-            int id = t.Item2;
+            int id = entry.Item2;
 
             // A negative id means the entity's own id is used; an existing entry under that id is
             // replaced.
             if (id < 0)
-                id = a.GetId();
+                id = entity.GetId();
 
-            a.SetId(id);
+            entity.SetId(id);
 
-            if (actDict.ContainsKey(id))
-                actDict[id] = a;
+            if (entities.ContainsKey(id))
+                entities[id] = entity;
             else
-                actDict.Add(id, a);
+                entities.Add(id, entity);
 
-            if (a is PlayerCharacter)
+            if (entity is PlayerCharacter)
             {
-                if (renderableActDict.ContainsKey(id))
-                    renderableActDict[id] = (PlayerCharacter)a;
+                if (characters.ContainsKey(id))
+                    characters[id] = (PlayerCharacter)entity;
                 else
-                    renderableActDict.Add(id, (PlayerCharacter)a);
+                    characters.Add(id, (PlayerCharacter)entity);
             }
         }
 
-        // actDict is changed only through the queues while this loop runs; calling AddEntity from
+        // entities is changed only through the queues while this loop runs; calling AddEntity from
         // inside an Update would break the enumeration.
-        foreach (Entity act in actDict.Values)
+        foreach (Entity entity in entities.Values)
         {
-            act.Update(gt, listener);
+            entity.Update(gt, listener);
         }
     }
 
-    public void QueueEntity(Entity a, int id)
+    public void QueueEntity(Entity entity, int id)
     {
-        actAdditionQ.Enqueue(new Tuple<Entity,int>(a, id));
+        actAdditionQ.Enqueue(new Tuple<Entity,int>(entity, id));
     }
 
-    public void AddEntity(Entity a, int id)
+    public void AddEntity(Entity entity, int id)
     {
         if (id < 0)
-            id = a.GetId();
+            id = entity.GetId();
 
-        a.SetId(id);
+        entity.SetId(id);
 
-        if (actDict.ContainsKey(id))
-            actDict[id] = a;
+        if (entities.ContainsKey(id))
+            entities[id] = entity;
         else
-            actDict.Add(id, a);
+            entities.Add(id, entity);
 
-        if (a is PlayerCharacter)
+        if (entity is PlayerCharacter)
         {
-            if (renderableActDict.ContainsKey(id))
-                renderableActDict[id] = (PlayerCharacter)a;
+            if (characters.ContainsKey(id))
+                characters[id] = (PlayerCharacter)entity;
             else
-                renderableActDict.Add(id, (PlayerCharacter)a);
+                characters.Add(id, (PlayerCharacter)entity);
             
         }
     }
@@ -378,14 +378,14 @@ public sealed class WorldManager
         return actorIdCounter++;
     }
 
-    public void QueueRemove(Entity a)
+    public void QueueRemove(Entity entity)
     {
-        QueueRemoveId(a.GetId());
+        QueueRemoveId(entity.GetId());
     }
 
-    public void QueueRemoveId(int x)
+    public void QueueRemoveId(int id)
     {
-        idDeletionQ.Enqueue(x);
+        idDeletionQ.Enqueue(id);
     }
 
     /// <param name="x">x axis of world space</param>
@@ -423,42 +423,40 @@ public sealed class WorldManager
 
         Chunk chunk = GetChunkOrNull(x / GameSettings.ChunkWidth, z / GameSettings.ChunkDepth);
 
-        Block b = chunk.GetBlocks()[BlockBounds.EncodeBlockIndex(x % GameSettings.ChunkWidth, y % 128, z % GameSettings.ChunkDepth)];
-
-        return b;
+        return chunk.GetBlocks()[BlockBounds.EncodeBlockIndex(x % GameSettings.ChunkWidth, y % 128, z % GameSettings.ChunkDepth)];
     }
 
     /// <param name="x">x axis of world space</param>
-    /// <param name="y">z axis of world space</param>
+    /// <param name="z">z axis of world space</param>
     /// <returns>Converted world space to chunk space</returns>
-    public Vector2 ChunkCoordinates(int x, int y)
+    public Vector2 ChunkCoordinates(int x, int z)
     {
         int cX = x / GameSettings.ChunkWidth;
-        int cZ = y / GameSettings.ChunkDepth;
+        int cZ = z / GameSettings.ChunkDepth;
 
         return new Vector2(cX, cZ);
     }
 
     /// <param name="x">x axis of world space</param>
-    /// <param name="y">z axis of world space</param>
+    /// <param name="z">z axis of world space</param>
     /// <returns>Chunk at world space</returns>
-    public Chunk GetChunkAt(int x, int y)
+    public Chunk GetChunkAt(int x, int z)
     {
-        if (IsOutOfBounds(x, 0, y, false))
+        if (IsOutOfBounds(x, 0, z, false))
             return null;
 
         int cX = x / GameSettings.ChunkWidth;
-        int cZ = y / GameSettings.ChunkDepth;
+        int cZ = z / GameSettings.ChunkDepth;
 
         return GetChunkOrNull(cX, cZ);
     }
 
-    public Chunk GetChunkOrNull(int x, int y)
+    public Chunk GetChunkOrNull(int x, int z)
     {
-        if (IsOutOfBounds(x, 0, y, true))
+        if (IsOutOfBounds(x, 0, z, true))
             return null;
 
-        return GetChunks()[BlockBounds.GetChunkIndexByXZ(x, y)];
+        return GetChunks()[BlockBounds.GetChunkIndexByXZ(x, z)];
     }
 
     public void Collide(Vector3 position)
@@ -468,22 +466,22 @@ public sealed class WorldManager
     /// <summary>
     /// Tests whether the other position can be seen from origin without a solid voxel in between.
     /// </summary>
-    public bool TestCollide(Vector3 origin, Vector3 d, Vector3 other, float maxDistance)
+    public bool TestCollide(Vector3 origin, Vector3 direction, Vector3 other, float maxDistance)
     {
         // Starting just past the maximum distance means "no block hit" unless the march finds one.
-        float temp = maxDistance + 1;
-        d.Normalize();
-        Vector3 n = other - origin;
-        n.Normalize();
+        float blockDistance = maxDistance + 1;
+        direction.Normalize();
+        Vector3 toOther = other - origin;
+        toOther.Normalize();
 
         // Targets behind the facing direction are never visible.
-        if (Vector3.Dot(d, n) > 0)
+        if (Vector3.Dot(direction, toOther) > 0)
         {
             // The ray is marched in 0.2-block steps, so walls thinner than a step can be missed on
             // a diagonal.
             for (float i = 0; i < maxDistance; i += 0.2f)
             {
-                Vector3 ray = origin + (n * i);
+                Vector3 ray = origin + (toOther * i);
 
                 int xx = (int)ray.X;
                 int yy = (int)ray.Y;
@@ -494,12 +492,12 @@ public sealed class WorldManager
 
                 if (GetBlock(xx, yy, zz).Solid)
                 {
-                    temp = Vector3.Distance(origin, ray);
+                    blockDistance = Vector3.Distance(origin, ray);
                     break;
                 }
             }
 
-            Ray sight = new Ray(origin, n);
+            Ray sight = new Ray(origin, toOther);
             // The target is a 0.6 by 1.6 by 0.6 box standing on its position, the same shape
             // Raycast uses for actors.
             BoundingBox box = new BoundingBox(new Vector3(other.X - 0.3f, other.Y, other.Z - 0.3f), new Vector3(other.X + 0.3f, other.Y + 1.6f, other.Z + 0.3f));
@@ -507,7 +505,7 @@ public sealed class WorldManager
             float? hit = sight.Intersects(box);
 
             if (hit.HasValue)
-                return hit.Value < temp;
+                return hit.Value < blockDistance;
 
             return false;
         }
@@ -523,31 +521,31 @@ public sealed class WorldManager
         // create a ray
         Ray ray = new Ray(origin, direction);
 
-        Entity actHit = null;
+        Entity entityHit = null;
 
         int xHit = 0, yHit = 0, zHit = 0;
-        int xHit2 = 0, yHit2 = 0, zHit2 = 0;
+        int xLast = 0, yLast = 0, zLast = 0;
 
         // The block and actor distances both start beyond the maximum, so a value still above it
         // means nothing was hit.
-        float temp = maxDistance + 1;
+        float blockDistance = maxDistance + 1;
         
-        float actTemp = temp;
+        float entityDistance = blockDistance;
 
         for (float i = 0; i < maxDistance; i += 0.2f)
         {
-            Vector3 ray2 = origin + (direction*i);
+            Vector3 point = origin + (direction*i);
 
-            int xx = (int)ray2.X;
-            int yy = (int)ray2.Y;
-            int zz = (int)ray2.Z;
+            int xx = (int)point.X;
+            int yy = (int)point.Y;
+            int zz = (int)point.Z;
 
             if (IsOutOfBounds(xx, yy, zz, false))
                 break;
 
             if (GetBlock(xx, yy, zz).Solid)
             {
-                temp = Vector3.Distance(origin, ray2);
+                blockDistance = Vector3.Distance(origin, point);
 
                 xHit = xx;
                 yHit = yy;
@@ -557,43 +555,43 @@ public sealed class WorldManager
             }
             else if (i + 0.2f >= maxDistance)
             {
-                xHit2 = xx;
-                yHit2 = yy;
-                zHit2 = zz;
+                xLast = xx;
+                yLast = yy;
+                zLast = zz;
             }
         }
 
         if (collideActors)
         {
-            foreach (PlayerCharacter cent in renderableActDict.Values)
+            foreach (PlayerCharacter character in characters.Values)
             {
-                BoundingBox box = new BoundingBox(new Vector3(cent.GetPosition().X - 0.3f, cent.GetPosition().Y, cent.GetPosition().Z - 0.3f), new Vector3(cent.GetPosition().X + 0.3f, cent.GetPosition().Y + 1.6f, cent.GetPosition().Z + 0.3f));
+                BoundingBox box = new BoundingBox(new Vector3(character.GetPosition().X - 0.3f, character.GetPosition().Y, character.GetPosition().Z - 0.3f), new Vector3(character.GetPosition().X + 0.3f, character.GetPosition().Y + 1.6f, character.GetPosition().Z + 0.3f));
 
-                float? intersects3 = ray.Intersects(box);
+                float? distance = ray.Intersects(box);
 
-                if (!intersects3.HasValue)
+                if (!distance.HasValue)
                     continue;
 
-                if (intersects3.Value <= maxDistance && intersects3.HasValue)
+                if (distance.Value <= maxDistance && distance.HasValue)
                 {
-                    if (intersects3.Value < actTemp && intersects3.HasValue )
+                    if (distance.Value < entityDistance && distance.HasValue )
                     {
-                        actTemp = intersects3.Value;
-                        actHit = cent;
+                        entityDistance = distance.Value;
+                        entityHit = character;
                     }
                 }
             }
         }
 
         // we didn't hit anything
-        if (temp > maxDistance && actTemp > maxDistance)
+        if (blockDistance > maxDistance && entityDistance > maxDistance)
         {
-            return new RayHit(RayHitType.None, xHit2, yHit2, zHit2);
+            return new RayHit(RayHitType.None, xLast, yLast, zLast);
         }
-        else if (actTemp < maxDistance && actTemp <= temp)
+        else if (entityDistance < maxDistance && entityDistance <= blockDistance)
         {
             // we hit a actor
-            return new RayHit(RayHitType.Entity, (int)actHit.GetPosition().X, (int)actHit.GetPosition().Y, (int)actHit.GetPosition().Z, (ushort)actHit.GetId());
+            return new RayHit(RayHitType.Entity, (int)entityHit.GetPosition().X, (int)entityHit.GetPosition().Y, (int)entityHit.GetPosition().Z, (ushort)entityHit.GetId());
         }
         else
         {
@@ -622,11 +620,11 @@ public sealed class WorldManager
     /// <param name="y">y axis of world space</param>
     /// <param name="z">z axis of world space</param>
     /// <returns>Whether or not the requested location is "out of bounds" in world terms</returns>
-    public bool IsOutOfBounds(int x, int y, int z, bool x2)
+    public bool IsOutOfBounds(int x, int y, int z, bool chunkSpace)
     {
         // When the flag is true the check works in chunk coordinates and ignores y; otherwise it
         // uses block coordinates with a height of 128.
-        if (x2)
+        if (chunkSpace)
         {
             if (x < 0 || x >= GameSettings.ChunkCountX || z < 0 || z >= GameSettings.ChunkCountZ)
                 return true;
@@ -644,8 +642,8 @@ public sealed class WorldManager
     /// <param name="y">y axis of world space</param>
     /// <param name="z">z axis of world space</param>
     /// <returns>Whether or not the requested location is NOT "out of bounds" in world terms</returns>
-    public bool IsInBounds(int x, int y, int z, bool x2)
+    public bool IsInBounds(int x, int y, int z, bool chunkSpace)
     {
-        return !IsOutOfBounds(x, y, z, x2);
+        return !IsOutOfBounds(x, y, z, chunkSpace);
     }
 }
