@@ -22,7 +22,7 @@ public sealed class AnimatedMonster : PlayerCharacter
     public int clipIndex;
 
     private WorldManager m_dungeon;
-    private WorldScreen m_game;
+    private WorldScreen m_screen;
     private ContentManager content;
     private MonsterState state;
     private Vector3 viewVector;
@@ -30,12 +30,12 @@ public sealed class AnimatedMonster : PlayerCharacter
     private int hp;
     private bool attacking;
     private int hitFrames;
-    private int pframes;
+    private int biteFrames;
     private int painframes;
 
-    public AnimatedMonster(WorldScreen game, ContentManager content)
+    public AnimatedMonster(WorldScreen screen, ContentManager content)
     {
-        m_game = game;
+        m_screen = screen;
         this.content = content;
     }
 
@@ -71,12 +71,12 @@ public sealed class AnimatedMonster : PlayerCharacter
 
     public override float GetPitch()
     {
-        return radius;
+        return pitch;
     }
 
     public override void SetPitch(float value)
     {
-        radius = value;
+        pitch = value;
     }
 
     public MonsterState GetState()
@@ -165,7 +165,7 @@ public sealed class AnimatedMonster : PlayerCharacter
         // Yaw 0 faces Vector3.Forward (-Z); this vector is reused below for the wall probe, the
         // line-of-sight test and the light position in Draw.
         viewVector = Vector3.Transform(Vector3.Forward, Matrix.CreateRotationY(yaw));
-        Vector3 viewTmp = GetPosition() + viewVector; // Move the view vector in front of the monster
+        Vector3 ahead = GetPosition() + viewVector; // Move the view vector in front of the monster
 
         // While hitFrames is above zero the monster does not snap toward the player, so a wall
         // turn gets 20 updates to take effect.
@@ -179,16 +179,16 @@ public sealed class AnimatedMonster : PlayerCharacter
         // recomputed after this block.
         if (attacking && distanceFromPlayer <= 2.0f)
         {
-            // pframes starts at 0, so the first bite lands on the first update in range; after
+            // biteFrames starts at 0, so the first bite lands on the first update in range; after
             // that one lands every 31 updates.
-            pframes -= 1;
+            biteFrames -= 1;
 
-            if (pframes < 0)
+            if (biteFrames < 0)
             {
                 SetState(MonsterState.Human);
 
-                gridX = 0;
-                m_game.LowerSanity(random.Next(30));
+                forwardInput = 0;
+                m_screen.LowerSanity(random.Next(30));
 
                 // painframes keeps the hurt sound from restarting more often than once every 60
                 // updates.
@@ -198,15 +198,15 @@ public sealed class AnimatedMonster : PlayerCharacter
                     painframes = 60;
                 }
 
-                pframes = 30;
+                biteFrames = 30;
             }
         }
         else
         {
             // Leaving range resets the countdown, so the next approach bites at once.
-            pframes = 0;
+            biteFrames = 0;
 
-            Block blockAtPosition = m_dungeon.GetBlock(viewTmp.X, viewTmp.Y, viewTmp.Z);
+            Block blockAtPosition = m_dungeon.GetBlock(ahead.X, ahead.Y, ahead.Z);
 
             // The block one unit ahead of the monster, or the base class's blocked flag, counts as
             // a wall.
@@ -216,37 +216,37 @@ public sealed class AnimatedMonster : PlayerCharacter
 
                 SetState(attacking ? MonsterState.Attacking : MonsterState.Moving);
 
-                Vector3 forward = GetPosition() + MoveY();
-                Vector3 backward = GetPosition() - MoveY();
+                Vector3 right = GetPosition() + Sideways();
+                Vector3 left = GetPosition() - Sideways();
 
-                // Even or odd decides whether the forward or the backward side is probed first, so
+                // Even or odd decides whether the right or the left side is probed first, so
                 // the monster does not always turn the same way.
-                int num = random.Next(0, 100);
+                int roll = random.Next(0, 100);
 
-                if (num % 2 == 0)
+                if (roll % 2 == 0)
                 {
-                    Block forwardBlock = m_dungeon.GetBlock(forward.X, forward.Y, forward.Z);
+                    Block rightBlock = m_dungeon.GetBlock(right.X, right.Y, right.Z);
 
                     // ToRadians(NextDouble() * 5) gives a turn of 0 to 5 degrees.
-                    if (forwardBlock.Solid == false) yaw -= MathHelper.ToRadians((float)random.NextDouble() * 5); // Move away from wall
+                    if (rightBlock.Solid == false) yaw -= MathHelper.ToRadians((float)random.NextDouble() * 5); // Move away from wall
                     else
                     {
-                        Block backwardBlock = m_dungeon.GetBlock(backward.X, backward.Y, backward.Z);
+                        Block leftBlock = m_dungeon.GetBlock(left.X, left.Y, left.Z);
 
-                        if (backwardBlock.Solid == false) yaw += MathHelper.ToRadians((float)random.NextDouble() * 5); // Move away from wall
+                        if (leftBlock.Solid == false) yaw += MathHelper.ToRadians((float)random.NextDouble() * 5); // Move away from wall
                         else yaw += MathHelper.ToRadians((float)random.NextDouble() - 5); // Move away from wall
                     }
                 }
                 else
                 {
-                    Block backwardBlock = m_dungeon.GetBlock(backward.X, backward.Y, backward.Z);
+                    Block leftBlock = m_dungeon.GetBlock(left.X, left.Y, left.Z);
 
-                    if (backwardBlock.Solid == false) yaw += MathHelper.ToRadians((float)random.NextDouble() * 5); // Move away from wall
+                    if (leftBlock.Solid == false) yaw += MathHelper.ToRadians((float)random.NextDouble() * 5); // Move away from wall
                     else
                     {
-                        Block forwardBlock = m_dungeon.GetBlock(forward.X, forward.Y, forward.Z);
+                        Block rightBlock = m_dungeon.GetBlock(right.X, right.Y, right.Z);
 
-                        if (forwardBlock.Solid == false) yaw -= MathHelper.ToRadians((float)random.NextDouble() * 5); // Move away from wall
+                        if (rightBlock.Solid == false) yaw -= MathHelper.ToRadians((float)random.NextDouble() * 5); // Move away from wall
                         else yaw += MathHelper.ToRadians((float)random.NextDouble() - 5); // Move away from wall
                     }
                 }
@@ -254,7 +254,7 @@ public sealed class AnimatedMonster : PlayerCharacter
             else
             {
                 SetState(attacking ? MonsterState.Attacking : MonsterState.Moving);
-                gridX = 1;
+                forwardInput = 1;
             }
         }
 

@@ -7,21 +7,21 @@ using Microsoft.Xna.Framework.Audio;
 public sealed class Player : PlayerCharacter, IAudioListenerProvider
 {
     /// <summary>
-    /// killTimer backs GetJumpCount and SetJumpCount; killTimerDuration backs GetHealth and
+    /// jumpCount backs GetJumpCount and SetJumpCount; health backs GetHealth and
     /// SetHealth.
     /// </summary>
-    private int killTimer;
-    private int killTimerDuration;
+    private int jumpCount;
+    private int health;
 
     /// <summary>
     /// The eye height above the body; it drops by 0.1 per update after death, bottoming out at
     /// about 0.1.
     /// </summary>
-    private float buffer = 1.6f;
+    private float eyeHeight = 1.6f;
 
     public override int GetHealth()
     {
-        return killTimerDuration;
+        return health;
     }
 
     private AudioListener audioListener;
@@ -34,20 +34,20 @@ public sealed class Player : PlayerCharacter, IAudioListenerProvider
         isEnabled = false;
         fallSpeed = 0.03f;
 
-        killTimer = 0;
-        killTimerDuration = 100;
+        jumpCount = 0;
+        health = 100;
 
         this.audioListener = new AudioListener();
     }
 
-    public override Vector3 MoveY()
+    public override Vector3 Sideways()
     {
         return SharedHandles.primaryHandle.GetRight();
     }
 
     public int GetJumpCount()
     {
-        return killTimer;
+        return jumpCount;
     }
 
     public override Vector3 Direction()
@@ -60,10 +60,10 @@ public sealed class Player : PlayerCharacter, IAudioListenerProvider
         return SharedHandles.primaryHandle.GetPitch();
     }
 
-    public override void SetSpeed(float x)
+    public override void SetSpeed(float value)
     {
         Console.WriteLine(StringDecoder.DecodeString(388777953));
-        SharedHandles.primaryHandle.SetPitch(x);
+        SharedHandles.primaryHandle.SetPitch(value);
     }
 
     public override float GetYaw()
@@ -71,10 +71,10 @@ public sealed class Player : PlayerCharacter, IAudioListenerProvider
         return SharedHandles.primaryHandle.GetYaw();
     }
 
-    public override void SetYaw(float x)
+    public override void SetYaw(float value)
     {
         Console.WriteLine(StringDecoder.DecodeString(388777907));
-        SharedHandles.primaryHandle.SetYaw(x);
+        SharedHandles.primaryHandle.SetYaw(value);
     }
 
     public override float GetPitch()
@@ -82,41 +82,41 @@ public sealed class Player : PlayerCharacter, IAudioListenerProvider
         return 0f;
     }
 
-    public override int GridX()
+    public override int ForwardInput()
     {
-        return gridX;
+        return forwardInput;
     }
 
-    public override int GridZ()
+    public override int SidewaysInput()
     {
-        return gridZ;
+        return sidewaysInput;
     }
 
-    public override void GridX( int x )
+    public override void ForwardInput( int value )
     {
-        this.gridX = x;
+        this.forwardInput = value;
     }
 
-    public override void GridZ( int z )
+    public override void SidewaysInput( int value )
     {
-        this.gridZ = z;
+        this.sidewaysInput = value;
     }
 
-    public void SetJumpCount(int x)
+    public void SetJumpCount(int value)
     {
-        killTimer = x;
+        jumpCount = value;
     }
 
-    public void SetHealth(int x)
+    public void SetHealth(int value)
     {
         // Once health has gone negative it is frozen, so a dead player cannot be revived this way.
-        if (killTimerDuration < 0)
+        if (health < 0)
             return;
 
-        killTimerDuration = x;
+        health = value;
 
         // A negative health sets isJumping, and Update uses that flag to lower the camera.
-        if (x < 0)
+        if (value < 0)
             isJumping = true;
     }
 
@@ -145,15 +145,15 @@ public sealed class Player : PlayerCharacter, IAudioListenerProvider
         audioListener.Up = Vector3.Up;
         audioListener.Forward = SharedHandles.primaryHandle.GetForward();
 
-        // Grid coordinates are cleared after base.Update, so GetGridX and GetGridZ report 0
+        // The inputs are cleared after base.Update, so ForwardInput and SidewaysInput report 0
         // between updates.
-        gridX = gridZ = 0;
+        forwardInput = sidewaysInput = 0;
 
-        if (isJumping && buffer > 0.1f)
-            buffer -= 0.1f;
+        if (isJumping && eyeHeight > 0.1f)
+            eyeHeight -= 0.1f;
 
-        // The camera follows the body, lifted by buffer, and the walking bob is added after that.
-        SharedHandles.primaryHandle.SetPosition(new Vector3(GetPosition().X, GetPosition().Y + buffer, GetPosition().Z));
+        // The camera follows the body, lifted by eyeHeight, and the walking bob is added after that.
+        SharedHandles.primaryHandle.SetPosition(new Vector3(GetPosition().X, GetPosition().Y + eyeHeight, GetPosition().Z));
 
         if (isWalking)
         {

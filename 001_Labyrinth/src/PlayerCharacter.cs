@@ -13,21 +13,21 @@ public class PlayerCharacter : Entity {
     protected Vector3 velocity;
     protected float yaw;
     protected float speed;
-    protected float radius;
+    protected float pitch;
     protected float lastYaw;
-    protected float lastPosition;
-    protected float lastRadius;
+    protected float lastSpeed;
+    protected float lastPitch;
     protected bool isGrounded;
-    protected bool hasMovedCell;
+    protected bool hasInputChanged;
     protected bool hasTurned;
     protected bool isWalking;
     protected float walkPhase;
     protected float bobOffset;
-    protected int gridX;
-    protected int gridZ;
+    protected int forwardInput;
+    protected int sidewaysInput;
     protected bool isJumping;
-    protected int lastGridX;
-    protected int lastGridZ;
+    protected int lastForwardInput;
+    protected int lastSidewaysInput;
     protected float fallSpeed;
     protected bool justLanded;
     protected bool isAscending;
@@ -61,8 +61,8 @@ public class PlayerCharacter : Entity {
         return state;
     }
 
-    public override void SetState(int x) {
-        state = x;
+    public override void SetState(int value) {
+        state = value;
     }
 
     /// <summary>
@@ -76,16 +76,16 @@ public class PlayerCharacter : Entity {
         return position;
     }
 
-    public override void SetPosition(Vector3 x) {
-        position = x;
+    public override void SetPosition(Vector3 value) {
+        position = value;
     }
 
     public List<Vector3> GetPositionHistory() {
         return positionHistory;
     }
 
-    public bool HasMovedCell() {
-        return hasMovedCell;
+    public bool HasInputChanged() {
+        return hasInputChanged;
     }
 
     public bool HasTurned() {
@@ -156,54 +156,51 @@ public class PlayerCharacter : Entity {
         return speed;
     }
 
-    public override void SetSpeed(float x) {
-        speed = x;
+    public override void SetSpeed(float value) {
+        speed = value;
     }
 
     public override float GetYaw() {
         return yaw;
     }
 
-    public override void SetYaw(float x) {
-        yaw = x;
+    public override void SetYaw(float value) {
+        yaw = value;
     }
 
-    /// <summary>
-    /// The pitch accessors read and write the radius field.
-    /// </summary>
     public override float GetPitch() {
-        return radius;
+        return pitch;
     }
 
-    public override void SetPitch(float x) {
-        radius = x;
+    public override void SetPitch(float value) {
+        pitch = value;
     }
 
     /// <summary>
-    /// The view pitch, kept in the radius field like GetPitch.
+    /// The view pitch, kept in the pitch field like GetPitch.
     /// </summary>
     public virtual float Distance() {
-        return radius;
+        return pitch;
     }
     
-    public virtual int GridX() {
-        return gridX;
+    public virtual int ForwardInput() {
+        return forwardInput;
     }
 
-    public virtual void GridX(int x) {
-        gridX = x;
+    public virtual void ForwardInput(int value) {
+        forwardInput = value;
     }
 
     public float GetWalkPhase() {
         return walkPhase;
     }
 
-    public virtual int GridZ() {
-        return gridZ;
+    public virtual int SidewaysInput() {
+        return sidewaysInput;
     }
 
-    public virtual void GridZ(int x) {
-        gridZ = x;
+    public virtual void SidewaysInput(int value) {
+        sidewaysInput = value;
     }
 
     public bool IsAscending() {
@@ -214,8 +211,8 @@ public class PlayerCharacter : Entity {
         return jumpRequested;
     }
 
-    public void SetJumpRequested(bool x) {
-        jumpRequested = x;
+    public void SetJumpRequested(bool value) {
+        jumpRequested = value;
     }
 
     /// <summary>
@@ -229,7 +226,7 @@ public class PlayerCharacter : Entity {
     /// The cross product with Up gives the horizontal vector at right angles to the facing, which
     /// is used for sideways movement.
     /// </summary>
-    public virtual Vector3 MoveY() {
+    public virtual Vector3 Sideways() {
         return Vector3.Cross(Direction(), Vector3.Up);
     }
 
@@ -237,15 +234,15 @@ public class PlayerCharacter : Entity {
         return lookTarget;
     }
 
-    public void SetLookTarget(Vector3 x) {
-        lookTarget = x;
+    public void SetLookTarget(Vector3 value) {
+        lookTarget = value;
     }
 
     public AudioEmitter GetAudioEmitter() {
         return audioEmitter;
     }
 
-    public override void Enter(WorldManager x) {
+    public override void Enter(WorldManager world) {
         // This entity does not support Enter and always throws.
         throw new InvalidOperationException(StringDecoder.DecodeString(388777790));
     }
@@ -325,13 +322,13 @@ public class PlayerCharacter : Entity {
         // These flags describe only the current tick. They are cleared here and set again by the
         // collision loop, TryMove and the change checks below.
         isGrounded = false;
-        hasMovedCell = false;
+        hasInputChanged = false;
         hasTurned = false;
         isWalking = false;
         
         // The foot box is 0.6 wide and deep and reaches only 0.15 below the feet. It is used just
         // for ground detection, and side blocking uses the taller box in IsPositionFree.
-        BoundingBox Player = new BoundingBox(
+        BoundingBox feet = new BoundingBox(
               new Vector3(GetPosition().X - 0.3f, GetPosition().Y - 0.15f, GetPosition().Z - 0.3f),
               new Vector3(GetPosition().X + 0.3f, GetPosition().Y + 0f,   GetPosition().Z + 0.3f)
              );
@@ -339,11 +336,11 @@ public class PlayerCharacter : Entity {
         // check for collisions, this uses aabb for collision
         for (int i = 0; i <= (int)Math.Abs(velocity.Y - 1f); i++)
         {
-            bool bottomCollision = world.GetBlock((int)GetPosition().X, (int)GetPosition().Y - i, (int)GetPosition().Z).Solid && Player.Intersects(BlockBounds.GetBoundingBox((int)GetPosition().X, (int)GetPosition().Y - i, (int)GetPosition().Z));
-            bool bottomBackCollision = world.GetBlock((int)GetPosition().X, (int)GetPosition().Y - i, (int)GetPosition().Z + 1).Solid && Player.Intersects(BlockBounds.GetBoundingBox((int)GetPosition().X, (int)GetPosition().Y - i, (int)GetPosition().Z + 1));
-            bool bottomFrontCollision = world.GetBlock((int)GetPosition().X, (int)GetPosition().Y - i, (int)GetPosition().Z - 1).Solid && Player.Intersects(BlockBounds.GetBoundingBox((int)GetPosition().X, (int)GetPosition().Y - i, (int)GetPosition().Z - 1));
-            bool bottomLeftCollision = world.GetBlock((int)GetPosition().X - 1, (int)GetPosition().Y - i, (int)GetPosition().Z).Solid && Player.Intersects(BlockBounds.GetBoundingBox((int)GetPosition().X - 1, (int)GetPosition().Y - i, (int)GetPosition().Z));
-            bool bottomRightCollision = world.GetBlock((int)GetPosition().X + 1, (int)GetPosition().Y - i, (int)GetPosition().Z).Solid && Player.Intersects(BlockBounds.GetBoundingBox((int)GetPosition().X + 1, (int)GetPosition().Y - i, (int)GetPosition().Z));
+            bool bottomCollision = world.GetBlock((int)GetPosition().X, (int)GetPosition().Y - i, (int)GetPosition().Z).Solid && feet.Intersects(BlockBounds.GetBoundingBox((int)GetPosition().X, (int)GetPosition().Y - i, (int)GetPosition().Z));
+            bool bottomBackCollision = world.GetBlock((int)GetPosition().X, (int)GetPosition().Y - i, (int)GetPosition().Z + 1).Solid && feet.Intersects(BlockBounds.GetBoundingBox((int)GetPosition().X, (int)GetPosition().Y - i, (int)GetPosition().Z + 1));
+            bool bottomFrontCollision = world.GetBlock((int)GetPosition().X, (int)GetPosition().Y - i, (int)GetPosition().Z - 1).Solid && feet.Intersects(BlockBounds.GetBoundingBox((int)GetPosition().X, (int)GetPosition().Y - i, (int)GetPosition().Z - 1));
+            bool bottomLeftCollision = world.GetBlock((int)GetPosition().X - 1, (int)GetPosition().Y - i, (int)GetPosition().Z).Solid && feet.Intersects(BlockBounds.GetBoundingBox((int)GetPosition().X - 1, (int)GetPosition().Y - i, (int)GetPosition().Z));
+            bool bottomRightCollision = world.GetBlock((int)GetPosition().X + 1, (int)GetPosition().Y - i, (int)GetPosition().Z).Solid && feet.Intersects(BlockBounds.GetBoundingBox((int)GetPosition().X + 1, (int)GetPosition().Y - i, (int)GetPosition().Z));
 
             if (bottomCollision || bottomBackCollision || bottomFrontCollision || bottomLeftCollision || bottomRightCollision) {
                 isGrounded = true;
@@ -369,9 +366,9 @@ public class PlayerCharacter : Entity {
             velocity.Y += -0.7f * (float)gameTime.ElapsedGameTime.TotalSeconds;
         }
 
-        // gridX and gridZ are passed as the forward and sideways inputs. When both are 0, no move
-        // is tried and the result counts as not blocked.
-        isBlocked = !TestMove(gridX, gridZ, gameTime);
+        // The forward and sideways inputs are passed on. When both are 0, no move is tried and the
+        // result counts as not blocked.
+        isBlocked = !TestMove(forwardInput, sidewaysInput, gameTime);
         SetPosition(GetPosition() + velocity);
         
         // Horizontal velocity is cleared every tick, so sideways motion comes only from TryMove
@@ -380,19 +377,19 @@ public class PlayerCharacter : Entity {
         velocity.Z = 0;
 
         // check for any change in values used for the walking animation
-        if (lastYaw != GetYaw() || lastPosition != GetSpeed()) {
+        if (lastYaw != GetYaw() || lastSpeed != GetSpeed()) {
             hasTurned = true;
         }
 
-        if (lastGridX != gridX || lastGridZ != gridZ) {
-            hasMovedCell = true;
+        if (lastForwardInput != forwardInput || lastSidewaysInput != sidewaysInput) {
+            hasInputChanged = true;
         }
 
-        lastGridX = gridX;
-        lastGridZ = gridZ;
+        lastForwardInput = forwardInput;
+        lastSidewaysInput = sidewaysInput;
         lastYaw = GetYaw();
-        lastPosition = GetSpeed();
-        lastRadius = GetPitch();
+        lastSpeed = GetSpeed();
+        lastPitch = GetPitch();
 
         // set the leg angels
         float angle = (float)Math.Sin(legSwing) * 0.5f;
@@ -438,12 +435,12 @@ public class PlayerCharacter : Entity {
     ///  <summary>
     ///  Move in all directions based on the direction passed as parameters
     /// </summary>
-    /// <param name="x">Forward direction to move</param>
-    /// <param name="y">Sideways direction to move</param>
-    /// <param name="z">gameTime object necessary for managing all world updates.</param>
-    private bool TestMove(int x, int y, GameTime z) {
-        if (x != 0 || y != 0) {
-            bool isCollided = !TryMove(x, y, z);
+    /// <param name="forward">Forward direction to move</param>
+    /// <param name="sideways">Sideways direction to move</param>
+    /// <param name="gameTime">gameTime object necessary for managing all world updates.</param>
+    private bool TestMove(int forward, int sideways, GameTime gameTime) {
+        if (forward != 0 || sideways != 0) {
+            bool isCollided = !TryMove(forward, sideways, gameTime);
 
             if (!isCollided) {
                 return true;
@@ -456,21 +453,21 @@ public class PlayerCharacter : Entity {
     /// <summary>
     /// Attempts to move the object this method is called on in the direction it is faceing.
     /// </summary>
-    /// <param name="x">Forward direction to move</param>
-    /// <param name="y">Sideways direction to move</param>
-    /// <param name="z">gameTime object necessary for managing all world updates.</param>
-    private bool TryMove(int x, int y, GameTime z) {
+    /// <param name="forward">Forward direction to move</param>
+    /// <param name="sideways">Sideways direction to move</param>
+    /// <param name="gameTime">gameTime object necessary for managing all world updates.</param>
+    private bool TryMove(int forward, int sideways, GameTime gameTime) {
         // The sideways input is weighted 0.8 before normalizing, so it only tilts the direction of
         // a diagonal move and does not change its length. Callers must not pass both inputs as 0,
         // because normalizing a zero vector gives NaN. TestMove makes sure they never do.
-        Vector3 moveDirection = x * Direction() + y * 0.8f * MoveY();
+        Vector3 moveDirection = forward * Direction() + sideways * 0.8f * Sideways();
 
         moveDirection.Normalize();
         // The step length is 1.5 × frame seconds × moveSpeed. At 60 fps with moveSpeed 1 that is
         // 0.025 per tick.
-        moveDirection *= 1.5f * (float)z.ElapsedGameTime.TotalSeconds * moveSpeed;
+        moveDirection *= 1.5f * (float)gameTime.ElapsedGameTime.TotalSeconds * moveSpeed;
 
-        return TryMove(moveDirection, z);
+        return TryMove(moveDirection, gameTime);
     }
 
     ///<summary>
@@ -497,12 +494,12 @@ public class PlayerCharacter : Entity {
             newPosition.Z -= direction.Z;
         }
 
-        Block test = world.GetBlock(newPosition.X, newPosition.Y - 1, newPosition.Z);
+        Block ground = world.GetBlock(newPosition.X, newPosition.Y - 1, newPosition.Z);
 
         // A footstep plays only for the player and only when standing on a solid block below. It
         // also needs more than 1 unit of travel since the last footstep, which spaces the sounds
         // by distance rather than by time.
-        if (this is Player && test.Solid && Vector3.Distance(newPosition, lastFootstepPosition) > 1f && isGrounded) {
+        if (this is Player && ground.Solid && Vector3.Distance(newPosition, lastFootstepPosition) > 1f && isGrounded) {
             ContentLoader.SoundEffectLibrary.Play3DSound(StringDecoder.DecodeString(388777972), audioEmitter, audioListener);
             lastFootstepPosition = newPosition;
         }
@@ -759,5 +756,5 @@ public class PlayerCharacter : Entity {
         return true;
     }
 
-    public override void Draw(GraphicsDevice x) { }
+    public override void Draw(GraphicsDevice device) { }
 }

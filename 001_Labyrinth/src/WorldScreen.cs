@@ -99,8 +99,8 @@ public sealed class WorldScreen : IGameScreen
         camera.SetPitch(camera.GetPitch() - (input.GetMouseY() - centreY) * 0.003f);
         Mouse.SetPosition(centreX, centreY);
 
-        player.GridX((input.IsKeyPressed(Keys.W, false) ? 1 : 0) - (input.IsKeyPressed(Keys.S, false) ? 1 : 0));
-        player.GridZ((input.IsKeyPressed(Keys.D, false) ? 1 : 0) - (input.IsKeyPressed(Keys.A, false) ? 1 : 0));
+        player.ForwardInput((input.IsKeyPressed(Keys.W, false) ? 1 : 0) - (input.IsKeyPressed(Keys.S, false) ? 1 : 0));
+        player.SidewaysInput((input.IsKeyPressed(Keys.D, false) ? 1 : 0) - (input.IsKeyPressed(Keys.A, false) ? 1 : 0));
 
         if (input.IsKeyPressed(Keys.Space, true))
             player.SetJumpRequested(true);

@@ -200,7 +200,7 @@ public sealed class WorldCoreTests : IDisposable
 
         // Landed, it walks again, its legs swinging opposite ways.
         body.SetYaw(-MathHelper.PiOver2);
-        body.GridX(1);
+        body.ForwardInput(1);
         for (int i = 0; i < 5; i++)
             body.Update(Tick, listener);
 
@@ -218,7 +218,7 @@ public sealed class WorldCoreTests : IDisposable
         PlayerCharacter body = new PlayerCharacter();
         body.Spawn(world, new Vector3(27.5f, 5f, 5f));
         body.SetYaw(-MathHelper.PiOver2); // facing +x, the corridor's end wall is at x 30
-        body.GridX(1);
+        body.ForwardInput(1);
         Player listener = new Player();
 
         for (int i = 0; i < 200; i++)
