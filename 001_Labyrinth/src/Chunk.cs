@@ -47,10 +47,10 @@ public sealed class Chunk
     bool needsRebuild;
 
     public List<VertexPositionBlockColor> opaqueVertices;
-    public List<VertexPositionBlock> transparentVertices;
+    public List<VertexPositionBlock> opaqueBlockVertices;
 
     public List<VertexPositionBlockColor> opaqueVertexColors;
-    public List<VertexPositionBlock> transparentVertexColors;
+    public List<VertexPositionBlock> transparentBlockVertices;
 
     private VertexBuffer vertexBuffer;
     private IndexBuffer indexBuffer;
@@ -87,9 +87,9 @@ public sealed class Chunk
                                            new Vector3(x + GameSettings.ChunkWidth, y + 128, z + GameSettings.ChunkDepth));
 
         this.opaqueVertices = new List<VertexPositionBlockColor>();
-        this.transparentVertices = new List<VertexPositionBlock>();
+        this.opaqueBlockVertices = new List<VertexPositionBlock>();
 
-        this.transparentVertexColors = new List<VertexPositionBlock>();
+        this.transparentBlockVertices = new List<VertexPositionBlock>();
         this.opaqueVertexColors = new List<VertexPositionBlockColor>();
 
         SetOpaqueVertexBuffer(null);

@@ -8,9 +8,9 @@ using Microsoft.Xna.Framework.Graphics;
 
 /// <summary>
 /// Builds a chunk's meshes on the CPU and uploads them. Faces of solid blocks go to the
-/// transparentVertices list with Indices1 and end in the opaque buffers; faces of non-solid blocks
-/// go to transparentVertexColors with Indices2 and end in the transparent buffers. The names are
-/// swapped relative to what the lists hold.
+/// opaqueBlockVertices list with opaqueIndices and end in the opaque buffers; faces of non-solid
+/// blocks go to transparentBlockVertices with transparentIndices and end in the transparent
+/// buffers.
 /// </summary>
 public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
 {
@@ -19,17 +19,17 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
     /// Index lists are shared across calls, so one builder must not mesh two chunks at the same
     /// time.
     /// </summary>
-    private List<short> Indices1;
-    private List<short> Indices2;
+    private List<short> opaqueIndices;
+    private List<short> transparentIndices;
 
     public ChunkMeshBuilder2(GraphicsDevice graphicsDevice)
     {
         m_GraphicsDevice = graphicsDevice;
-        Indices1 = new List<short>();
-        Indices2 = new List<short>();
+        opaqueIndices = new List<short>();
+        transparentIndices = new List<short>();
     }
 
-    public VertexPositionBlockColor BuildVertex(Chunk chunk, int x, int mY, int z, int mX, int y)
+    public VertexPositionBlockColor BuildVertex(Chunk chunk, int x, int y, int z, int face, int corner)
     {
         return new VertexPositionBlockColor();
     }
@@ -40,39 +40,39 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
     /// </summary>
     public void BuildMesh(Chunk chunk)
     {
-        ComputeVerticesBufferOpaque(chunk);
-        ComputeIndicesBufferOpaque(chunk);
-        ComputeVerticesBufferTransparent(chunk);
+        ClearMesh(chunk);
+        BuildFaces(chunk);
+        UploadMesh(chunk);
     }
 
     /// <summary>
     /// Only resets state; no vertices are built here.
     /// </summary>
-    private void ComputeVerticesBufferOpaque(Chunk chunk)
+    private void ClearMesh(Chunk chunk)
     {
-        chunk.transparentVertices.Clear();
-        Indices1.Clear();
-        chunk.transparentVertexColors.Clear();
-        Indices2.Clear();
+        chunk.opaqueBlockVertices.Clear();
+        opaqueIndices.Clear();
+        chunk.transparentBlockVertices.Clear();
+        transparentIndices.Clear();
     }
 
     /// <summary>
     /// Lists are copied to arrays before taking the lock, so the lock is held only while the
     /// buffers are created and filled.
     /// </summary>
-    private void ComputeVerticesBufferTransparent(Chunk chunk)
+    private void UploadMesh(Chunk chunk)
     {
-        VertexPositionBlock[] vertices = new VertexPositionBlock[chunk.transparentVertices.Count];
-        chunk.transparentVertices.CopyTo(vertices, 0);
+        VertexPositionBlock[] vertices = new VertexPositionBlock[chunk.opaqueBlockVertices.Count];
+        chunk.opaqueBlockVertices.CopyTo(vertices, 0);
 
-        short[] indices = new short[Indices1.Count];
-        Indices1.CopyTo(indices);
+        short[] indices = new short[opaqueIndices.Count];
+        opaqueIndices.CopyTo(indices);
 
-        VertexPositionBlock[] vertices2 = new VertexPositionBlock[chunk.transparentVertexColors.Count];
-        chunk.transparentVertexColors.CopyTo(vertices2, 0);
+        VertexPositionBlock[] vertices2 = new VertexPositionBlock[chunk.transparentBlockVertices.Count];
+        chunk.transparentBlockVertices.CopyTo(vertices2, 0);
 
-        short[] indices2 = new short[Indices2.Count];
-        Indices2.CopyTo(indices2);
+        short[] indices2 = new short[transparentIndices.Count];
+        transparentIndices.CopyTo(indices2);
 
         // Buffer swap and dirty flag change together under uploadLock, so a reader holding the
         // same lock never sees a half-uploaded mesh.
@@ -116,7 +116,7 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
     /// Scans only one block below the lowest and one above the highest filled height, capped to
     /// 0..127. For example, min 10 and max 40 scans y = 9 through 40.
     /// </summary>
-    private void ComputeIndicesBufferOpaque(Chunk chunk)
+    private void BuildFaces(Chunk chunk)
     {
         for (int x = 0; x < GameSettings.ChunkWidth; x++)
         {
@@ -131,7 +131,7 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
                         continue;
                     }
 
-                    ComputeIndicesBufferOpaqueForEachFace(chunk, block, x, y, z);
+                    BuildBlockFaces(chunk, block, x, y, z);
                 }
             }
         }
@@ -142,7 +142,7 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
     /// two blocks of one type are skipped. Neighbour lookups reach outside 0..width-1, so GetBlock
     /// must handle coordinates one past the edge.
     /// </summary>
-    private void ComputeIndicesBufferOpaqueForEachFace(Chunk chunk, Block block, int x, int y, int z)
+    private void BuildBlockFaces(Chunk chunk, Block block, int x, int y, int z)
     {
         Block left = chunk.GetBlock(x + 1, y, z);
         Block right = chunk.GetBlock(x - 1, y, z);
@@ -181,7 +181,7 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
             v10 = (left.SunLight + left_1.SunLight + left_6.SunLight + left_7.SunLight) / 4 / 16f;
             v11 = (left.SunLight + left_4.SunLight + left_6.SunLight + left_8.SunLight) / 4 / 16f;
 
-            BuildVerticesAndIndicesOnLeftFace(chunk, 0, block, left, offsetX, offsetY, offsetZ, v00, v01, v10, v11);
+            BuildFace(chunk, 0, block, left, offsetX, offsetY, offsetZ, v00, v01, v10, v11);
         }
 
         if (!right.Solid && right.Type != block.Type)
@@ -200,7 +200,7 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
             v10 = (right.SunLight + right_4.SunLight + right_6.SunLight + right_8.SunLight) / 4 / 16f;
             v11 = (right.SunLight + right_1.SunLight + right_6.SunLight + right_7.SunLight) / 4 / 16f;
 
-            BuildVerticesAndIndicesOnLeftFace(chunk, 1, block, right, offsetX, offsetY, offsetZ, v00, v01, v10, v11);
+            BuildFace(chunk, 1, block, right, offsetX, offsetY, offsetZ, v00, v01, v10, v11);
         }
 
         if (!up.Solid && up.Type != block.Type)
@@ -219,7 +219,7 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
             v10 = (up.SunLight + up_1.SunLight + up_6.SunLight + up_7.SunLight) / 4 / 16f;
             v11 = (up.SunLight + up_4.SunLight + up_6.SunLight + up_8.SunLight) / 4 / 16f;
 
-            BuildVerticesAndIndicesOnLeftFace(chunk, 2, block, up, offsetX, offsetY, offsetZ, v00, v01, v10, v11);
+            BuildFace(chunk, 2, block, up, offsetX, offsetY, offsetZ, v00, v01, v10, v11);
         }
 
         if (!down.Solid && down.Type != block.Type)
@@ -238,7 +238,7 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
             v10 = (down.SunLight + down_1.SunLight + down_6.SunLight + down_7.SunLight) / 4 / 16f;
             v11 = (down.SunLight + down_4.SunLight + down_6.SunLight + down_8.SunLight) / 4 / 16f;
 
-            BuildVerticesAndIndicesOnLeftFace(chunk, 3, block, down, offsetX, offsetY, offsetZ, v00, v01, v10, v11);
+            BuildFace(chunk, 3, block, down, offsetX, offsetY, offsetZ, v00, v01, v10, v11);
         }
 
         if (!front.Solid && front.Type != block.Type)
@@ -257,7 +257,7 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
             v10 = (front.SunLight + front_1.SunLight + front_6.SunLight + front_7.SunLight) / 4 / 16f;
             v11 = (front.SunLight + front_4.SunLight + front_6.SunLight + front_8.SunLight) / 4 / 16f;
 
-            BuildVerticesAndIndicesOnLeftFace(chunk, 4, block, front, offsetX, offsetY, offsetZ, v00, v01, v10, v11);
+            BuildFace(chunk, 4, block, front, offsetX, offsetY, offsetZ, v00, v01, v10, v11);
         }
 
         if (!back.Solid && back.Type != block.Type)
@@ -276,21 +276,21 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
             v10 = (back.SunLight + back_1.SunLight + back_6.SunLight + back_7.SunLight) / 4 / 16f;
             v11 = (back.SunLight + back_4.SunLight + back_6.SunLight + back_8.SunLight) / 4 / 16f;
 
-            BuildVerticesAndIndicesOnLeftFace(chunk, 5, block, back, offsetX, offsetY, offsetZ, v00, v01, v10, v11);
+            BuildFace(chunk, 5, block, back, offsetX, offsetY, offsetZ, v00, v01, v10, v11);
         }
     }
 
     /// <summary>
-    /// Handles all six sides despite the name. sideIndex picks the corner positions, the normal,
+    /// Handles all six sides. sideIndex picks the corner positions, the normal,
     /// and the triangle winding; the index order per case keeps the front faces facing outward.
     /// </summary>
-    private void BuildVerticesAndIndicesOnLeftFace(Chunk chunk, int sideIndex, Block block, Block anotherBlock, int offsetX, int offsetY, int offsetZ, float v00, float v01, float v10, float v11)
+    private void BuildFace(Chunk chunk, int sideIndex, Block block, Block anotherBlock, int offsetX, int offsetY, int offsetZ, float v00, float v01, float v10, float v11)
     {
         Vector3 position = new Vector3(offsetX, offsetY, offsetZ);
         // The texture can differ per side; the side texture indexes the UV table, which must hold
         // at least four entries.
         BlockTexture type = BlockBounds.GetBlockSides(block.Type, sideIndex);
-        Microsoft.Xna.Framework.Vector2[] uvs = BlockBounds.BlockTextureCoordsMapping[(byte)type];
+        Vector2[] uvs = BlockBounds.BlockTextureCoordsMapping[(byte)type];
 
         // The mesh bucket follows the block's own solidity, not the neighbour's.
         var solid = block.Solid;
@@ -350,15 +350,15 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
     /// sideIndex and vertexIndex are not used; the order of the calls alone fixes each vertex's
     /// slot.
     /// </summary>
-    private void BuildVertexPositionForBlock(Chunk chunk, int sideIndex, int vertexIndex, Microsoft.Xna.Framework.Vector2 uv, Vector3 offset, Vector3 normal, Vector3I xYZ, float sunlight, bool isSolid)
+    private void BuildVertexPositionForBlock(Chunk chunk, int sideIndex, int vertexIndex, Vector2 uv, Vector3 offset, Vector3 normal, Vector3I corner, float sunlight, bool isSolid)
     {
         if (isSolid)
         {
-            chunk.transparentVertices.Add(new VertexPositionBlock(offset + xYZ.ToVector3(), uv, normal, sunlight));
+            chunk.opaqueBlockVertices.Add(new VertexPositionBlock(offset + corner.ToVector3(), uv, normal, sunlight));
         }
         else
         {
-            chunk.transparentVertexColors.Add(new VertexPositionBlock(offset + xYZ.ToVector3(), uv, normal, sunlight));
+            chunk.transparentBlockVertices.Add(new VertexPositionBlock(offset + corner.ToVector3(), uv, normal, sunlight));
         }
     }
 
@@ -372,25 +372,25 @@ public sealed class ChunkMeshBuilder2 : IBlockMeshBuilder
         {
             // Indices are 16-bit, so a chunk bucket holding more than 32767 vertices wraps to
             // negative indices.
-            int index = chunk.transparentVertices.Count - 4;
+            int index = chunk.opaqueBlockVertices.Count - 4;
 
-            Indices1.Add((short)(index + a));
-            Indices1.Add((short)(index + b));
-            Indices1.Add((short)(index + c));
-            Indices1.Add((short)(index + d));
-            Indices1.Add((short)(index + e));
-            Indices1.Add((short)(index + f));
+            opaqueIndices.Add((short)(index + a));
+            opaqueIndices.Add((short)(index + b));
+            opaqueIndices.Add((short)(index + c));
+            opaqueIndices.Add((short)(index + d));
+            opaqueIndices.Add((short)(index + e));
+            opaqueIndices.Add((short)(index + f));
         }
         else
         {
-            int index = chunk.transparentVertexColors.Count - 4;
+            int index = chunk.transparentBlockVertices.Count - 4;
 
-            Indices2.Add((short)(index + a));
-            Indices2.Add((short)(index + b));
-            Indices2.Add((short)(index + c));
-            Indices2.Add((short)(index + d));
-            Indices2.Add((short)(index + e));
-            Indices2.Add((short)(index + f));
+            transparentIndices.Add((short)(index + a));
+            transparentIndices.Add((short)(index + b));
+            transparentIndices.Add((short)(index + c));
+            transparentIndices.Add((short)(index + d));
+            transparentIndices.Add((short)(index + e));
+            transparentIndices.Add((short)(index + f));
         }
     }
 }
