@@ -151,19 +151,19 @@ public sealed class ColoredCube : IWorldTransform
     {
     }
 
-    public void SetScale(float x)
+    public void SetScale(float scale)
     {
     }
 
-    public void SetRotation(float y)
+    public void SetRotation(float rotation)
     {
     }
 
-    public void SetOpacity(float z)
+    public void SetOpacity(float opacity)
     {
     }
 
-    public void UnloadResources(GraphicsDevice device)
+    public void Draw(GraphicsDevice device)
     {
         // The buffers are built lazily on first use when LoadResources was not called beforehand.
         if (vb == null || ib == null)

@@ -8,26 +8,26 @@ using Microsoft.Xna.Framework.Graphics;
 public struct RayHit
 {
     private RayHitType m_hitType;
-    private int m_lastU;
-    private int m_lastV;
-    private int m_lastW;
-    private ushort m_pickBrushId;
+    private int m_x;
+    private int m_y;
+    private int m_z;
+    private ushort m_entityId;
 
     /// <summary>
     /// The id defaults to 0 for block hits and misses.
     /// </summary>
-    public RayHit(RayHitType type, int last_u, int last_v, int last_w) : this(type, last_u, last_v, last_w, 0)
+    public RayHit(RayHitType type, int x, int y, int z) : this(type, x, y, z, 0)
     {
 
     }
 
-    public RayHit(RayHitType type, int last_u, int last_v, int last_w, ushort brushid)
+    public RayHit(RayHitType type, int x, int y, int z, ushort entityId)
     {
         m_hitType = type;
-        m_lastU = last_u;
-        m_lastV = last_v;
-        m_lastW = last_w;
-        m_pickBrushId = brushid;
+        m_x = x;
+        m_y = y;
+        m_z = z;
+        m_entityId = entityId;
     }
 
     public RayHitType GetKind()
@@ -37,21 +37,21 @@ public struct RayHit
 
     public int GetX()
     {
-        return m_lastU;
+        return m_x;
     }
 
     public int GetY()
     {
-        return m_lastV;
+        return m_y;
     }
 
     public int GetZ()
     {
-        return m_lastW;
+        return m_z;
     }
 
     public ushort GetEntityId()
     {
-        return m_pickBrushId;
+        return m_entityId;
     }
 }

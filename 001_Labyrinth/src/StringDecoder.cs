@@ -49,7 +49,7 @@ public interface IComponentHost
 public interface IWorldTransform
 {
     void LoadResources(GraphicsDevice device);
-    void UnloadResources(GraphicsDevice device);
+    void Draw(GraphicsDevice device);
     Matrix GetWorldMatrix();
     void SetWorldMatrix(Matrix world);
 }

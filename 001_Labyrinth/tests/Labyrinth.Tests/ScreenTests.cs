@@ -104,7 +104,7 @@ public sealed class ScreenTests
             // A box is drawn at its own width, height and depth.
             ColoredCube cube = new ColoredCube(1f, 2f, 3f);
             cube.SetWorldMatrix(Matrix.Identity);
-            cube.UnloadResources(host.Game.GraphicsDevice);
+            cube.Draw(host.Game.GraphicsDevice);
             Assert.Equal(Matrix.CreateScale(1f, 2f, 3f), Fonts.BasicEffect.World);
         });
     }
