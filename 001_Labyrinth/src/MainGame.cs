@@ -10,7 +10,7 @@ public sealed class MainGame : Game
     public static MainGame Instance;
     private GraphicsDeviceManager graphics;
     private SpriteBatch m_spriteBatch;
-    private IGameScreen screenEvent;
+    private IGameScreen currentScreen;
 
     /// <summary>
     /// Reads settings before the window is made, so size and full-screen mode apply when the device
@@ -21,7 +21,7 @@ public sealed class MainGame : Game
         graphics = new GraphicsDeviceManager(this);
 
         Content.RootDirectory = "Content";
-        screenEvent = new SplashScreen();
+        currentScreen = new SplashScreen();
 
         var parameters = ReadGameParameters();
 
@@ -48,12 +48,12 @@ public sealed class MainGame : Game
 
     public IGameScreen GetCurrentScreen()
     {
-        return screenEvent;
+        return currentScreen;
     }
 
     public void SetCurrentScreen(IGameScreen value)
     {
-        screenEvent = value;
+        currentScreen = value;
     }
 
     private Dictionary<string, object> ReadGameParameters()
@@ -142,18 +142,17 @@ public sealed class MainGame : Game
         ContentLoader.Make(Content);
         Fonts.Make(Content, GraphicsDevice);
 
-        screenEvent.LoadContent(this, GraphicsDevice);
+        currentScreen.LoadContent(this, GraphicsDevice);
     }
 
     protected override void UnloadContent()
     {
-        // Calls the screen's Initialize on unload.
-        screenEvent.Initialize();
+        currentScreen.Unload();
     }
 
     protected override void Update(GameTime gameTime)
     {
-        screenEvent.Update(gameTime);
+        currentScreen.Update(gameTime);
         base.Update(gameTime);
     }
 
@@ -161,7 +160,7 @@ public sealed class MainGame : Game
     {
         // Clears to black before the current screen draws.
         GraphicsDevice.Clear(Color.Black);
-        screenEvent.Draw(gameTime);
+        currentScreen.Draw(gameTime);
         base.Draw(gameTime);
     }
 

@@ -41,7 +41,7 @@ public sealed class MenuScreen : IGameScreen
 		keyPressed = true;
 	}
 
-	public void Initialize()
+	public void Unload()
 	{
 	}
 

@@ -33,7 +33,7 @@ public sealed class SplashScreen : IGameScreen
         m_backdrop = Fonts.TfadeIn;
     }
 
-    public void Initialize() { }
+    public void Unload() { }
 
     public void Update(GameTime gameTime)
     {

@@ -24,9 +24,9 @@ public sealed class SplashScreen2 : IGameScreen
 	{
 	}
 
-	public void LoadContent(MainGame game1, GraphicsDevice graphics)
+	public void LoadContent(MainGame game, GraphicsDevice graphics)
 	{
-		game = game1;
+		this.game = game;
 		this.graphics = graphics;
 		spriteBatch = new SpriteBatch(graphics);
 		// The initial message is chosen by the parity of a random number from 0 to 100.
@@ -34,7 +34,7 @@ public sealed class SplashScreen2 : IGameScreen
 		messageSize = Fonts.ms.MeasureString(quitMessage);
 	}
 
-	public void Initialize()
+	public void Unload()
 	{
 	}
 

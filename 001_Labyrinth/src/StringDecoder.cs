@@ -10,7 +10,7 @@ using Microsoft.Xna.Framework.Audio;
 public interface IGameScreen
 {
     void LoadContent(MainGame game, GraphicsDevice device);
-    void Initialize();
+    void Unload();
     void Update(GameTime gameTime);
     void Draw(GameTime gameTime);
 }

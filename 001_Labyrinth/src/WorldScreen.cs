@@ -75,7 +75,7 @@ public sealed class WorldScreen : IGameScreen
     /// <summary>
     /// Stops the loader thread; called when the screen is left and when the game ends.
     /// </summary>
-    public void Initialize()
+    public void Unload()
     {
         loading.Enabled = false;
     }
@@ -118,7 +118,7 @@ public sealed class WorldScreen : IGameScreen
 
     private void Open(IGameScreen screen)
     {
-        Initialize();
+        Unload();
         game.SetCurrentScreen(screen);
         screen.LoadContent(game, device);
     }

@@ -62,7 +62,7 @@ public sealed class ContentTests
             // Its light stands one unit in front of it.
             monster.Draw(host.Game.GraphicsDevice);
             Assert.Equal(1f, Vector3.Distance(monster.GetPosition(), monster.model.PointLights[0].Position), 3);
-            screen.Initialize();
+            screen.Unload();
         });
     }
 }

@@ -69,7 +69,7 @@ public sealed class ScreenTests
             host.Frames(1);
             Assert.IsType<WorldScreen>(host.Game.GetCurrentScreen());
             GameHost.HoldKeys();
-            host.Game.GetCurrentScreen().Initialize();
+            host.Game.GetCurrentScreen().Unload();
         });
     }
 
@@ -92,7 +92,7 @@ public sealed class ScreenTests
             screen.Draw(new GameTime());
             Assert.Equal(5f, player.GetPosition().Y, 2);
 
-            screen.Initialize();
+            screen.Unload();
             Assert.True(world.loadThread.Join(2000));
 
             // A chunk emptied of its blocks draws nothing once it is rebuilt.
@@ -132,7 +132,7 @@ public sealed class ScreenTests
             GameHost.HoldKeys();
             Assert.Equal(end, player.GetPosition());
             Assert.False(GameHost.Field<WorldManager>(screen, "world").GetBlock(end.X, 5, end.Z).Solid);
-            screen.Initialize();
+            screen.Unload();
         });
     }
 
@@ -179,7 +179,7 @@ public sealed class ScreenTests
             Assert.IsType<SplashScreen2>(host.Game.GetCurrentScreen());
             host.Frames(1);
             Assert.IsType<WorldScreen>(host.Game.GetCurrentScreen());
-            host.Game.GetCurrentScreen().Initialize();
+            host.Game.GetCurrentScreen().Unload();
         });
     }
 }
