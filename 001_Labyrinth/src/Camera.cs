@@ -73,7 +73,7 @@ public class Camera
     public void SetPitch(float value)
     {
         // Clamped to ±π/2 radians so the camera cannot flip past straight up or straight down.
-        this.pitch = MathHelper.Clamp(value, -1.5707964f, 1.5707964f);
+        this.pitch = MathHelper.Clamp(value, -MathHelper.PiOver2, MathHelper.PiOver2);
     }
 
     public float GetMoveSpeed()
@@ -125,7 +125,7 @@ public class Camera
     public void Initialize(Vector3 startPosition, float fov, float aspect, float nearClip, float farClip, Vector3 position, Vector3 target)
     {
         // Orientation angles are reset on every Initialize.
-        this.yaw = this.pitch = (this.roll = 0f);
+        this.yaw = this.pitch = this.roll = 0f;
         this.moveSpeed = 0.005f;
         this.startPosition = startPosition;
         this.position = position;
@@ -145,10 +145,10 @@ public class Camera
         // Input is applied before the view is rebuilt, so the new view uses this frame's position
         // and target.
         this.ApplyInput();
-        this.UpdateOricentation();
+        this.UpdateOrientation();
     }
 
-    private void UpdateOricentation()
+    private void UpdateOrientation()
     {
         // Up is taken from the orientation matrix, which only subclasses set.
         this.view = Matrix.CreateLookAt(this.GetPosition(), this.target, this.GetOrientation().Up);

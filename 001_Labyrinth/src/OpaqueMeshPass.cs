@@ -7,19 +7,19 @@ using Microsoft.Xna.Framework.Graphics;
 /// </summary>
 public sealed class OpaqueMeshPass : IDrawable
 {
-    private WorldManager entity;
+    private WorldManager world;
 
-    public OpaqueMeshPass(WorldManager entity)
+    public OpaqueMeshPass(WorldManager world)
     {
-        this.entity = entity;
+        this.world = world;
     }
 
-    public void Paint(GraphicsDevice graphicsDevice, Camera container, GameTime gameTime)
+    public void Paint(GraphicsDevice graphicsDevice, Camera camera, GameTime gameTime)
     {
         Fonts.SkyboxFX.CurrentTechnique = Fonts.SkyboxFX.Techniques["Technique1"];
         Fonts.SkyboxFX.Parameters["World"].SetValue(Matrix.Identity);
-        Fonts.SkyboxFX.Parameters["View"].SetValue(container.GetView());
-        Fonts.SkyboxFX.Parameters["Projection"].SetValue(container.GetProjection());
+        Fonts.SkyboxFX.Parameters["View"].SetValue(camera.GetView());
+        Fonts.SkyboxFX.Parameters["Projection"].SetValue(camera.GetProjection());
 
         BlendState defaultBlendState = graphicsDevice.BlendState;
         DepthStencilState defaultDepthStencilState = graphicsDevice.DepthStencilState;
@@ -30,15 +30,15 @@ public sealed class OpaqueMeshPass : IDrawable
         graphicsDevice.RasterizerState = RasterizerState.CullNone;
 
         // Built once per frame and reused for every chunk and every effect pass.
-        var frustum = new BoundingFrustum(container.GetView()*container.GetProjection());
+        var frustum = new BoundingFrustum(camera.GetView()*camera.GetProjection());
 
         foreach (var pass in Fonts.SkyboxFX.CurrentTechnique.Passes)
         {
             pass.Apply();
 
-            for (var i = 0; i < entity.GetChunks().Length; i++)
+            for (var i = 0; i < world.GetChunks().Length; i++)
             {
-                var chunk = entity.GetChunks()[i];
+                var chunk = world.GetChunks()[i];
 
                 if (chunk == null)
                     continue;

@@ -11,13 +11,13 @@ public sealed class RenderPipeline : IComponentHost
 
     private GraphicsDevice graphicsDevice;
     private WorldManager world;
-    private Camera container;
+    private Camera camera;
 
-    public RenderPipeline(GraphicsDevice graphicsDevice, Camera container, WorldManager world)
+    public RenderPipeline(GraphicsDevice graphicsDevice, Camera camera, WorldManager world)
     {
         this.graphicsDevice = graphicsDevice;
         this.world = world;
-        this.container = container;
+        this.camera = camera;
 
         renders = new List<IDrawable>();
     }
@@ -44,7 +44,7 @@ public sealed class RenderPipeline : IComponentHost
     {
         foreach (var render in renders)
         {
-            render.Paint(graphicsDevice, container, gameTime);
+            render.Paint(graphicsDevice, camera, gameTime);
         }
     }
 
@@ -82,6 +82,6 @@ public sealed class RenderPipeline : IComponentHost
     /// </summary>
     public void Update(GameTime gameTime)
     {
-        container.Update();
+        camera.Update();
     }
 }

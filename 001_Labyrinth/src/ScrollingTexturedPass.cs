@@ -12,22 +12,22 @@ public sealed class ScrollingTexturedPass : IDrawable
     /// elapsed time.
     /// </summary>
     private float floatingFactor;
-    private WorldManager entity;
+    private WorldManager world;
 
-    public ScrollingTexturedPass(WorldManager entity)
+    public ScrollingTexturedPass(WorldManager world)
     {
-        this.entity = entity;
+        this.world = world;
     }
 
-    public void Paint(GraphicsDevice graphicsDevice, Camera container, GameTime gameTime)
+    public void Paint(GraphicsDevice graphicsDevice, Camera camera, GameTime gameTime)
     {
         Fonts.TerrainFX.CurrentTechnique = Fonts.TerrainFX.Techniques["Technique1"];
         Fonts.TerrainFX.Parameters["World"].SetValue(Matrix.Identity);
-        Fonts.TerrainFX.Parameters["View"].SetValue(container.GetView());
-        Fonts.TerrainFX.Parameters["Projection"].SetValue(container.GetProjection());
+        Fonts.TerrainFX.Parameters["View"].SetValue(camera.GetView());
+        Fonts.TerrainFX.Parameters["Projection"].SetValue(camera.GetProjection());
         Fonts.TerrainFX.Parameters[StringDecoder.DecodeString(388776077)].SetValue(Fonts.TerrainTexture);
-        Fonts.TerrainFX.Parameters["EyePosition"].SetValue(container.GetPosition());
-        Fonts.TerrainFX.Parameters["SunlightDirection"].SetValue(container.GetForward());
+        Fonts.TerrainFX.Parameters["EyePosition"].SetValue(camera.GetPosition());
+        Fonts.TerrainFX.Parameters["SunlightDirection"].SetValue(camera.GetForward());
 
         BlendState defaultBlendState = graphicsDevice.BlendState;
         DepthStencilState defaultDepthStencilState = graphicsDevice.DepthStencilState;
@@ -36,15 +36,15 @@ public sealed class ScrollingTexturedPass : IDrawable
         graphicsDevice.DepthStencilState = DepthStencilState.Default;
         graphicsDevice.RasterizerState = RasterizerState.CullNone;
 
-        var frustum = new BoundingFrustum(container.GetView()*container.GetProjection());
+        var frustum = new BoundingFrustum(camera.GetView()*camera.GetProjection());
 
         foreach (var pass in Fonts.TerrainFX.CurrentTechnique.Passes)
         {
             pass.Apply();
 
-            for (var i = 0; i < entity.GetChunks().Length; i++)
+            for (var i = 0; i < world.GetChunks().Length; i++)
             {
-                var chunk = entity.GetChunks()[i];
+                var chunk = world.GetChunks()[i];
 
                 if (chunk == null)
                     continue;
@@ -78,9 +78,9 @@ public sealed class ScrollingTexturedPass : IDrawable
         {
             pass.Apply();
 
-            for (var i = 0; i < entity.GetChunks().Length; i++)
+            for (var i = 0; i < world.GetChunks().Length; i++)
             {
-                var chunk = entity.GetChunks()[i];
+                var chunk = world.GetChunks()[i];
 
                 if (chunk == null)
                     continue;
