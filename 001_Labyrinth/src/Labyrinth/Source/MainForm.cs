@@ -10,7 +10,7 @@ namespace Labyrinth.Source
     public partial class MainForm : Form
     {
         private const int MaxSize = 600;
-        private SIZE size0, size1;
+        private SIZE fieldSize, imageSize;
         private int[,] field0, field1, field2;
         private Bitmap image;
 
@@ -25,9 +25,9 @@ namespace Labyrinth.Source
             string data = sr.ReadLine();  //Read first line - data, contains field size
             string[] size = data.Split(" ".ToCharArray(),2);
             // The first number on the header line is the height and the second is the width.
-            size0.x = int.Parse(size[1]);
-            size0.y = int.Parse(size[0]);
-            field0 = new int[size0.x, size0.y];
+            fieldSize.x = int.Parse(size[1]);
+            fieldSize.y = int.Parse(size[0]);
+            field0 = new int[fieldSize.x, fieldSize.y];
 
             //read second part of the file
             data = sr.ReadToEnd();
@@ -44,7 +44,7 @@ namespace Labyrinth.Source
                     // Cells fill row by row: n % x is the column and n / x the row. With x = 3,
                     // the fifth cell (n = 4) lands at [1,1]. Cells past x*y throw, and missing
                     // ones stay 0.
-                    field0[n % size0.x, n / size0.x] = value;
+                    field0[n % fieldSize.x, n / fieldSize.x] = value;
                     n++;
                 }
             }            
@@ -65,7 +65,7 @@ namespace Labyrinth.Source
             FormBorderStyle = FormBorderStyle.FixedSingle;
             // The 20 pixels give a 10-pixel margin on each side, matching the offset used in
             // OnPaint.
-            ClientSize = new Size(size1.x+20, size1.y+20);
+            ClientSize = new Size(imageSize.x+20, imageSize.y+20);
             MaximizeBox = false;
 
 
