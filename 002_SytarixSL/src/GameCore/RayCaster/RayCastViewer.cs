@@ -290,7 +290,7 @@ namespace Sytarix.SL.GameCore.RayCaster
                 if (xOffset + _renderWidth <= Map.BackgroundTexture.Width)
                 {
                     // entire background fits
-                    Map.BackgroundTexture.GetTexture(_renderBuffer, 0, 0, xOffset, 0, 320, yend);
+                    Map.BackgroundTexture.GetTexture(_renderBuffer, 0, 0, xOffset, 0, _renderWidth, yend);
                 }
                 else
                 {
