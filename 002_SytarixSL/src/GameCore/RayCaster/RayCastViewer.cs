@@ -342,7 +342,7 @@ namespace Sytarix.SL.GameCore.RayCaster
             double relFloorHeight = _maxHeight - playerheight;
 
             // cell of the wall hit by the current ray
-            RayCastCell ctexture = null;
+            RayCastCell wallCell = null;
 
             #endregion
 
@@ -427,7 +427,7 @@ namespace Sytarix.SL.GameCore.RayCaster
                         yd = vertical_y - cy;
                         double vertical_dist = Math.Abs(xd * xd + yd * yd);
 
-                        ctexture = null;
+                        wallCell = null;
 
                         // hit a horizontal wall first
                         if (horizontal_dist < vertical_dist)
@@ -446,7 +446,7 @@ namespace Sytarix.SL.GameCore.RayCaster
                                 continue;
                             }
 
-                            ctexture = Map.GetCell(ccelly, ccellx);
+                            wallCell = Map.GetCell(ccelly, ccellx);
 
                             // Texture column 0..63 comes from the world coordinate along the wall
                             // face; a horizontal-boundary hit uses y, a vertical one uses x.
@@ -464,7 +464,7 @@ namespace Sytarix.SL.GameCore.RayCaster
 
                             if (Map.IsCellInMap(ccelly, ccellx) && Map.GetCell(ccelly, ccellx).FloorHeight != pfloorheight)
                             {
-                                ctexture = Map.GetCell(ccelly, ccellx);
+                                wallCell = Map.GetCell(ccelly, ccellx);
                                 sample1 = (int)cx & 63;
                                 break;
                             }
@@ -494,11 +494,11 @@ namespace Sytarix.SL.GameCore.RayCaster
                     int startpoint = 0;
 
                     // get column from texture
-                    if (ctexture != null)
+                    if (wallCell != null)
                     {
                         #region Closest Wall
                         
-                        currentheight = ctexture.FloorHeight;
+                        currentheight = wallCell.FloorHeight;
                         // Height of the wall above the floor the ray currently stands on, plus
                         // one; zero or below means the next cell is lower, so no wall face is
                         // drawn, only a start point for the floor.
@@ -557,7 +557,7 @@ namespace Sytarix.SL.GameCore.RayCaster
                             if (fixeddist < Map.MaxViewDistance)
                             {
                                 int scale = theight;
-                                Texture texture = ctexture.WallTexture;
+                                Texture texture = wallCell.WallTexture;
 
                                 if (texture != null)
                                 {
@@ -749,7 +749,7 @@ namespace Sytarix.SL.GameCore.RayCaster
 
                     #endregion
                 }
-                while (ctexture != null && (RayCastOptions & RayCastOptions.MultiHeightWalls) == RayCastOptions.MultiHeightWalls);
+                while (wallCell != null && (RayCastOptions & RayCastOptions.MultiHeightWalls) == RayCastOptions.MultiHeightWalls);
             }
 
             #endregion
