@@ -689,7 +689,7 @@ namespace Sytarix.SL.GameCore.RayCaster
 
                     if ((RayCastOptions & RayCastOptions.TexturedCeiling) == RayCastOptions.TexturedCeiling)
                     {
-                        Texture ctexture2 = null;
+                        Texture ctexture = null;
 
                         int lastceilx = -1;
                         int lastceily = -1;
@@ -722,20 +722,20 @@ namespace Sytarix.SL.GameCore.RayCaster
                                 {
                                     if (ceilingx != lastceilx || ceilingy != lastceily)
                                     {
-                                        ctexture2 = Map.GetCell(ceilingy, ceilingx).CeilingTexture;
+                                        ctexture = Map.GetCell(ceilingy, ceilingx).CeilingTexture;
 
                                         lastceilx = ceilingx;
                                         lastceily = ceilingy;
                                     }
 
-                                    if (ctexture2 != null)
+                                    if (ctexture != null)
                                     {
                                         int ctexturecoord = ((py1 & 63) << 6) + (px1 & 63);
 
                                         // only draw ceiling where nothing closer has been drawn
                                         if (_zbuffer[ceiling_view] > fixeddist)
                                         {
-                                            int color = AdjustIntensity(ctexture2.Pixels[ctexturecoord], fixeddist);
+                                            int color = AdjustIntensity(ctexture.Pixels[ctexturecoord], fixeddist);
                                             _renderBuffer.Pixels[ceiling_view] = color;
                                             _zbuffer[ceiling_view] = fixeddist;
                                         }
