@@ -38,7 +38,7 @@ namespace Sytarix.SL.GameCore.RayCaster
             // The texture matches the control size, so Width and Height must be set before the
             // control loads.
             _mapTexture = new Texture((int)Width, (int)Height);
-            _mapImage.Source = (BitmapSource)_mapTexture;
+            _mapImage.Source = _mapTexture;
             UpdateMap();
         }
         public Point PlayerPosition { get; set; }
