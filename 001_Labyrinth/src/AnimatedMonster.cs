@@ -260,7 +260,7 @@ public sealed class AnimatedMonster : PlayerCharacter
 
         // Check if there's a wall between me and the player
 
-        attacking = m_dungeon.TestCollide(GetPosition(), viewVector, player.GetAudioListener().Position, 1000.0f);
+        attacking = m_dungeon.CanSeeThisPosition(GetPosition(), viewVector, player.GetAudioListener().Position, 1000.0f);
 
         if (attacking && hitFrames == 0)
         {

@@ -466,7 +466,7 @@ public sealed class WorldManager
     /// <summary>
     /// Tests whether the other position can be seen from origin without a solid voxel in between.
     /// </summary>
-    public bool TestCollide(Vector3 origin, Vector3 direction, Vector3 other, float maxDistance)
+    public bool CanSeeThisPosition(Vector3 origin, Vector3 direction, Vector3 other, float maxDistance)
     {
         // Starting just past the maximum distance means "no block hit" unless the march finds one.
         float blockDistance = maxDistance + 1;

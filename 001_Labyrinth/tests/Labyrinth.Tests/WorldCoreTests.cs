@@ -141,7 +141,7 @@ public sealed class WorldCoreTests : IDisposable
     }
 
     [Fact]
-    public void TestCollideSeesAlongTheCorridorButNotThroughWallsOrBehind()
+    public void CanSeeThisPositionAlongTheCorridorButNotThroughWallsOrBehind()
     {
         WorldManager world = BuildWorld();
         Vector3 eye = new Vector3(3f, 6f, 5f);
@@ -151,10 +151,10 @@ public sealed class WorldCoreTests : IDisposable
             for (int z = 4; z < 6; z++)
                 world.SetBlock(10, y, z, new Block(BlockType.Water));
 
-        Assert.True(world.TestCollide(eye, Vector3.UnitX, far, 30f));
-        Assert.False(world.TestCollide(eye, -Vector3.UnitX, far, 30f));
+        Assert.True(world.CanSeeThisPosition(eye, Vector3.UnitX, far, 30f));
+        Assert.False(world.CanSeeThisPosition(eye, -Vector3.UnitX, far, 30f));
         // (3, 5.5, 9) is in the other corridor, behind the wall at z 6-7.
-        Assert.False(world.TestCollide(eye, Vector3.UnitZ, new Vector3(3f, 5.5f, 9f), 30f));
+        Assert.False(world.CanSeeThisPosition(eye, Vector3.UnitZ, new Vector3(3f, 5.5f, 9f), 30f));
     }
 
     [Fact]
