@@ -20,7 +20,7 @@ public sealed class SplashScreen : IGameScreen
     /// from 255 until 375 (60 updates).
     /// </summary>
     private int m_alpha = 1;
-    private int m_fadeIn = 2;
+    private int m_fadeStep = 2;
 
     public SplashScreen() { }
 
@@ -37,9 +37,9 @@ public sealed class SplashScreen : IGameScreen
 
     public void Update(GameTime gameTime)
     {
-        m_alpha += m_fadeIn;
+        m_alpha += m_fadeStep;
 
-        if (m_alpha >= 375) m_fadeIn = -2; // Fade out
+        if (m_alpha >= 375) m_fadeStep = -2; // Fade out
 
         // The first time alpha reaches zero, the second image starts fading in; the second time,
         // the menu opens.
@@ -56,7 +56,7 @@ public sealed class SplashScreen : IGameScreen
             {
                 m_backdrop = Fonts.TfadeOut;
 
-                m_fadeIn = 2; // Fade in
+                m_fadeStep = 2; // Fade in
                 m_fadingOut = true;
             }
         }
