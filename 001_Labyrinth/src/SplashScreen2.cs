@@ -99,7 +99,7 @@ public sealed class SplashScreen2 : IGameScreen
 	{
 		spriteBatch.Begin();
 		// Centred on the viewport using the measured string size.
-		spriteBatch.DrawString(Fonts.ms, quitMessage, new Vector2((float)(graphics.Viewport.Width / 2) - messageSize.X / 2f, (float)(graphics.Viewport.Height / 2) - messageSize.Y / 2f), Color.White * ((float)Math.Min(255, alpha) / 255f));
+		spriteBatch.DrawString(Fonts.ms, quitMessage, new Vector2(graphics.Viewport.Width / 2 - messageSize.X / 2f, graphics.Viewport.Height / 2 - messageSize.Y / 2f), Color.White * (Math.Min(255, alpha) / 255f));
 		spriteBatch.End();
 	}
 }
