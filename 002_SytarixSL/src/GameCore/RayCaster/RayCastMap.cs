@@ -24,10 +24,8 @@ namespace Sytarix.SL.GameCore.RayCaster
             Columns = columns;
             _map = new RayCastCell[Rows, Columns];
 
-            // Width uses Rows and height uses Columns. The names are swapped, but the diagonal
-            // comes out the same either way.
-            int width = Rows * 64;
-            int height = Columns * 64;
+            int height = Rows * 64;
+            int width = Columns * 64;
 
             // Set the distance to the corners +1
             MaxViewDistance = (int)Math.Sqrt(width * width + height * height) + 1;
